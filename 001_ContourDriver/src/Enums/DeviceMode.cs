@@ -1,0 +1,9 @@
+namespace ContourDriver.Enums
+{
+    public enum DeviceMode
+    {
+        None,
+        L1,
+        L2,
+    }
+}

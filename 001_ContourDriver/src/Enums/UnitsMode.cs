@@ -1,0 +1,8 @@
+namespace ContourDriver.Enums
+{
+    public enum UnitsMode
+    {
+        MgDl,
+        MmolL
+    }
+}
