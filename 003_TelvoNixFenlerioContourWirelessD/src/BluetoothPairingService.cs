@@ -23,7 +23,20 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
         public event EventHandler<DevicesUpdatedEventArgs> OnFoundDevicesUpdated;
         public void StartWatching()
         {
-
+            _sw = Stopwatch.StartNew();
+            handlerAdded = (watcher, di) => _customPairingHandles[di.Name] = di;
+            handlerUpdated = (watcher, update) => { foreach (var di in _customPairingHandles.Values.Where(d => d.Id == update.Id)) di.Update(update); };
+            handlerRemoved = (watcher, update) => { foreach (var name in _customPairingHandles.Where(p => p.Value.Id == update.Id).Select(p => p.Key).ToList()) _customPairingHandles.Remove(name); };
+            handlerEnumCompleted = DeviceWatcher_EnumerationCompleted;
+            deviceWatcher = DeviceInformation.CreateWatcher(BluetoothLEDevice.GetDeviceSelector());
+            deviceWatcher.Added += handlerAdded;
+            deviceWatcher.Updated += handlerUpdated;
+            deviceWatcher.Removed += handlerRemoved;
+            deviceWatcher.EnumerationCompleted += handlerEnumCompleted;
+            deviceWatcher.Start();
+            bluetoothLEAdvertisementWatcher = new BluetoothLEAdvertisementWatcher() { ScanningMode = BluetoothLEScanningMode.Active };
+            bluetoothLEAdvertisementWatcher.Received += BluetoothLEAdvertisementWatcher_Received;
+            bluetoothLEAdvertisementWatcher.Start();
         }
 
         private void DeviceWatcher_EnumerationCompleted(DeviceWatcher sender, object args)

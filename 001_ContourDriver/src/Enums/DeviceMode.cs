@@ -5,5 +5,7 @@ namespace ContourDriver.Enums
         None,
         L1,
         L2,
+        OperatingMode,
+        DiagnosticsMode,
     }
 }

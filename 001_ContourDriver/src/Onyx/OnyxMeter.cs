@@ -1,5 +1,4 @@
 using ContourDriver.Entities;
-using ContourDriver.Onyx.Exceptions;
 using ContourDriver.Onyx.Frames;
 using HidLibrary;
 using log4net;

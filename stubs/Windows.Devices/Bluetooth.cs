@@ -1,0 +1,34 @@
+// Stands in for Windows.Devices.Bluetooth: the system's Bluetooth adapter (present when there is a
+// radio) and the Bluetooth LE device found by its address, both from BluetoothStack.
+using System;
+using System.Linq;
+using Windows.Devices.Enumeration;
+using Windows.Foundation;
+
+namespace Windows.Devices.Bluetooth
+{
+    public class BluetoothAdapter
+    {
+        public static IAsyncOperation<BluetoothAdapter> GetDefaultAsync() =>
+            new AsyncOperation<BluetoothAdapter>(() => BluetoothStack.HasRadio ? new BluetoothAdapter() : null);
+    }
+
+    public class BluetoothLEDevice
+    {
+        private BluetoothLEDevice(DeviceInformation deviceInformation)
+        {
+            DeviceInformation = deviceInformation;
+        }
+
+        public DeviceInformation DeviceInformation { get; }
+        public string Name => DeviceInformation.Name;
+
+        // The filter that picks the meters' device entries (see DeviceInformation.Find).
+        public static string GetDeviceSelector() => "BluetoothLE";
+
+        public static IAsyncOperation<BluetoothLEDevice> FromBluetoothAddressAsync(ulong bluetoothAddress) =>
+            new AsyncOperation<BluetoothLEDevice>(() => new BluetoothLEDevice(
+                DeviceInformation.Find(GetDeviceSelector()).FirstOrDefault(d => d.Address == bluetoothAddress)
+                ?? throw new ArgumentException("No Bluetooth LE device at address " + bluetoothAddress.ToString("X12"))));
+    }
+}
