@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using Almevo.DiabetesCare.Commons;
 using Almevo.DiabetesCare.Commons.Services;
-using Almevo.DiabetesCare.Commons.ThreadUtils;
 using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Shell.Commands;
 using Almevo.DiabetesCare.Shell.Presenters.Infrastructure;

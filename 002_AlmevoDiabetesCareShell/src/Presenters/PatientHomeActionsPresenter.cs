@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
 using Almevo.DiabetesCare.Commons;
-using Almevo.DiabetesCare.Commons.Collections;
 using Almevo.DiabetesCare.Commons.Repositories;
 using Almevo.DiabetesCare.DomainModel.Patients.Entities;
 using Almevo.DiabetesCare.Globalization;
@@ -44,7 +43,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             _networkRepository = networkRepository;
         }
 
-        public PatientHomeActionsPresenter(IApplicationContext applicationContext, Patient patient, PatientReadingsPresenter readingsPresenter, IChartsPresenterHolder chartsHolder, PatientVisitsPresenter visitsPresenter)
+        public PatientHomeActionsPresenter(IApplicationContext applicationContext, Patient patient, PatientReadingsPresenter readingsPresenter, IChartsPresenterHolder chartsHolder, PatientVisitsPresenter visitsPresenter = null)
             : base(applicationContext)
         {
             _patient = patient;

@@ -5,12 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Almevo.DiabetesCare.Commons;
-using Almevo.DiabetesCare.DomainModel.Infrastructure.Enums;
 using Almevo.DiabetesCare.DomainModel.Patients.Entities;
 using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Reports;
 using Almevo.DiabetesCare.Shell.Commands;
-using Almevo.DiabetesCare.Shell.Util;
 using StructureMap;
 
 namespace Almevo.DiabetesCare.Shell.Presenters

@@ -6,12 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Forms.VisualStyles;
 using System.Windows.Input;
 using ShellLogic.Controls;
-using ServiceReferences.PatientsServiceReference;
 using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Globalization.ValidationsLocalization.PersonalIdentity;
-using Almevo.DiabetesCare.Licences.Helpers;
-using Almevo.DiabetesCare.Licences.Helpers.Common;
-using Almevo.DiabetesCare.Reports.ReportModels;
 using Almevo.DiabetesCare.DomainModel.Patients.Entities;
 using Almevo.DiabetesCare.DomainModel.Patients.Enums;
 

@@ -19,5 +19,11 @@ namespace Almevo.DiabetesCare.Shell.Views
             // is used.
             this.InitializeComponent();
         }
+
+        private void EditVisit_Click(object sender, RoutedEventArgs e)
+        {
+            var presenter = (PatientVisitDetailsPresenter)DataContext;
+            presenter.GotoCommentEdit(presenter.Comment.Id);
+        }
     }
 }

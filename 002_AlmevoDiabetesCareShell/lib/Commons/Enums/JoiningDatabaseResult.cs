@@ -1,0 +1,10 @@
+namespace Almevo.DiabetesCare.Commons.Enums
+{
+    public enum JoiningDatabaseResult
+    {
+        OKfinished,
+        FileAccessDenied,
+        FailedForUnknownReasonToConnect,
+        RemoteComputerNotFound
+    }
+}

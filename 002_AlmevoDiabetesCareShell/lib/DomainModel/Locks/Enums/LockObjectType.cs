@@ -1,0 +1,7 @@
+namespace Almevo.DiabetesCare.DomainModel.Locks.Enums
+{
+    public enum LockObjectType
+    {
+        Patient
+    }
+}

@@ -1,0 +1,9 @@
+namespace Almevo.DiabetesCare.DomainModel.Patients.Enums
+{
+    public enum Sex
+    {
+        None,
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using Almevo.DiabetesCare.DomainModel.Readings.Entities;
+
+namespace Almevo.DiabetesCare.DomainModel.Repositories.Infrastructure
+{
+    public interface IReadingsImportSetsRepository
+    {
+        IList<ReadingsImportSet> FindReadingsImportSets(Guid visitId);
+        void Save(ReadingsImportSet importSet, IList<Reading> readings);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Almevo.HealthSync.Commons.Synchronization
+{
+    public enum SyncStatus
+    {
+        NotSynchronized,
+        Synchronizing,
+        Synchronized,
+        Failed
+    }
+}

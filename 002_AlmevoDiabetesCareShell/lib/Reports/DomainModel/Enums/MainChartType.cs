@@ -1,0 +1,9 @@
+namespace Almevo.DiabetesCare.Reports.DomainModel.Enums
+{
+    public enum MainChartType
+    {
+        TimeSeriesChart,
+        DaysChart,
+        ClustersChart
+    }
+}

@@ -1,0 +1,9 @@
+namespace Almevo.DiabetesCare.ShellLogic.Views.Infrastructure
+{
+    /// <summary>
+    /// A patient's home screen.
+    /// </summary>
+    internal interface IPatientHomePresenter
+    {
+    }
+}
