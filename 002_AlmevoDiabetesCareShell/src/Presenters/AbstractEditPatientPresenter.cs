@@ -98,6 +98,10 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                     {
                         if (!((EditPatientView)View.Body).IsValid)
                             return;
+                        // A valid PESEL fixes the birth date, whatever the combos show.
+                        var peselBirthDate = new Commons.Helpers.PeselHelper(Patient.PESEL, Patient.Nationality).GetBirthDate();
+                        if (peselBirthDate.HasValue)
+                            Patient.BirthDate = peselBirthDate.Value;
                         ObjectFactory.GetInstance<IPatientRepository>().Save(Patient);
                         ApplicationContext.NavigateHome(true);
                     });

@@ -1,30 +1,50 @@
 using System;
+using System.Windows.Input;
+using Almevo.DiabetesCare.Commons;
+using Almevo.DiabetesCare.DomainModel.Norms.Entities;
+using Almevo.DiabetesCare.Shell.Commands;
+using Almevo.DiabetesCare.Shell.Events;
 using Almevo.DiabetesCare.Shell.Views;
+using StructureMap;
 
 namespace Almevo.DiabetesCare.Shell.Presenters
 {
     /// <summary>
-    /// Norms and intervals settings panel of one patient; Guid.Empty stands for the settings not
-    /// tied to a patient.
+    /// Norms editor of one patient; Guid.Empty stands for the defaults of the patients with no
+    /// norms of their own.
     /// </summary>
     internal class PatientSettingsPresenter : AbstractPartialPresenter
     {
-        private readonly Guid _patientId;
-
-        /// <summary>
-        /// The settings screen builds this panel in its constructor, so it must not fail; until
-        /// the panel has its view, View.Body stays null and the screen shows no norms editor.
-        /// </summary>
         public PatientSettingsPresenter(IApplicationContext applicationContext, Guid patientId)
             : base(applicationContext)
         {
-            _patientId = patientId;
+            Norm = ObjectFactory.GetInstance<INormRepository>().GetNorm(patientId);
+            SetView(new PatientSettingsView());
         }
 
+        /// <summary>
+        /// The panel of the patient home; the home learns of a save through PatientSettingsUpdated.
+        /// </summary>
         public PatientSettingsPresenter(IApplicationContext applicationContext, Guid patientId, PatientHomeView homeView)
             : this(applicationContext, patientId)
         {
-            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The limits the text boxes edit, stored by Save.
+        /// </summary>
+        public ValuesNorm Norm { get; private set; }
+
+        public ICommand Save
+        {
+            get
+            {
+                return new DelegateCommand(() =>
+                    {
+                        ObjectFactory.GetInstance<INormRepository>().Save(Norm);
+                        ApplicationContext.EventAggregator.Publish(new PatientSettingsUpdated());
+                    });
+            }
         }
     }
 }

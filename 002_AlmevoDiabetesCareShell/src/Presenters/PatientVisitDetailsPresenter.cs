@@ -100,6 +100,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                     if (confirmationView.ShowDialog() == true)
                     {
                         _readingsRepository.RemoveReadingsByVisitAndDevice(_visit.Id, DeviceSN);
+                        _importSets = null;
                         OnPropertyChanged(p => p.ImportSets);
                         // The home screen's readings, calendar dates and device sets all depend on
                         // the removed readings, so each is refreshed.

@@ -25,6 +25,15 @@ namespace Almevo.DiabetesCare.DomainModel.Repositories
         }
 
         /// <summary>
+        /// Oldest first.
+        /// </summary>
+        public IList<ReadingsImportSet> FindPatientReadingsImportSets(Guid patientId)
+        {
+            using (var session = _factory.OpenSession())
+                return session.Query<ReadingsImportSet>().Where(s => s.PatientId == patientId).OrderBy(s => s.ImportDate).ToList();
+        }
+
+        /// <summary>
         /// Stores one download of a meter: the set, given an id here, and its readings, which
         /// take the set's patient, visit and device serial number.
         /// </summary>

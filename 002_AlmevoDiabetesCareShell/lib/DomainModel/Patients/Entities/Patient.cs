@@ -19,6 +19,7 @@ namespace Almevo.DiabetesCare.DomainModel.Patients.Entities
         public string PostalCode { get; set; }
         public string Street { get; set; }
         public string City { get; set; }
+        public string PhoneNumber { get; set; }
         public string HealthsyncId { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace Almevo.DiabetesCare.DomainModel.Repositories.Infrastructure
     public interface IReadingsImportSetsRepository
     {
         IList<ReadingsImportSet> FindReadingsImportSets(Guid visitId);
+        IList<ReadingsImportSet> FindPatientReadingsImportSets(Guid patientId);
         void Save(ReadingsImportSet importSet, IList<Reading> readings);
     }
 }
