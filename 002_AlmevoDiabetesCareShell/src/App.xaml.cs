@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using Almevo.DiabetesCare.Commons;
+using Almevo.DiabetesCare.Commons.Enums;
 using Almevo.DiabetesCare.Commons.Repositories;
 using Almevo.DiabetesCare.Commons.Services;
 using Almevo.DiabetesCare.DomainModel.Repositories;
@@ -12,7 +13,10 @@ using Almevo.DiabetesCare.DomainModel.Repositories.Readings;
 using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Reports;
 using Almevo.DiabetesCare.Shell.Presenters;
+using Almevo.DiabetesCare.Shell.Presenters.Infrastructure;
+using Almevo.DiabetesCare.Shell.Properties;
 using Almevo.DiabetesCare.Shell.Views.Dialogs;
+using Almevo.DiabetesCare.ShellLogic.Services;
 using LicenceServer;
 using StructureMap;
 
@@ -47,9 +51,22 @@ namespace Almevo.DiabetesCare.Shell
                     x.For<IReportGenerator>().Use<ReportGenerator>();
                 });
 
-            // The program starts in the language of the user's system; WPF is told it too, since
-            // it formats bound values in en-US otherwise.
-            GlobalizationService.CurrentCultureName = CultureInfo.CurrentUICulture.Name;
+            // A station that shares the database reaches it through the share again.
+            var sharing = new DatabaseSharingConfig();
+            var joined = JoiningDatabaseResult.OKfinished;
+            if (sharing.IsSharing)
+            {
+                var sharingService = ObjectFactory.GetInstance<IDatabaseSharingService>();
+                sharingService.SetSharedDriveLetter(sharing.SharedDriveLetter);
+                joined = sharingService.JoinDatabase(sharing.NetworkPassword, sharing.RemoteComputerName);
+            }
+
+            // The program starts in the language chosen in the settings, until one is chosen (or
+            // while the database is out of reach) in the language of the user's system; WPF is
+            // told it too, since it formats bound values in en-US otherwise.
+            if (joined == JoiningDatabaseResult.OKfinished)
+                GlobalizationService.CurrentCultureName = ObjectFactory.GetInstance<ISettingsRepository>()
+                    .GetKey("Language", CultureInfo.CurrentUICulture.Name);
             FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
                 new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(GlobalizationService.CurrentCultureInfo.IetfLanguageTag)));
 
@@ -57,10 +74,18 @@ namespace Almevo.DiabetesCare.Shell
             MainWindow = window;
             window.Show();
 
-            // Without an active licence only the activation screen opens; activating it replaces
-            // and opens the home screen.
-            if (ObjectFactory.GetInstance<IActivationService>().GetActivationDetails() == null)
+            UpdateManager.Instance = new UpdateManager(Settings.Default.UpdateFolder, typeof(App).Assembly.GetName().Version,
+                                                       ObjectFactory.GetInstance<ISettingsRepository>());
+
+            // With the shared database out of reach only the network error screen opens. Without
+            // an active licence only the activation screen opens; activating it replaces and opens
+            // the home screen. Then an update offered and not postponed is shown before it.
+            if (joined != JoiningDatabaseResult.OKfinished)
+                window.Open(new NetworkDatabaseErrorPresenter(window, string.Format("{0}: {1}", sharing.RemoteComputerName, joined)));
+            else if (ObjectFactory.GetInstance<IActivationService>().GetActivationDetails() == null)
                 window.Open(new ActivationPresenter(window, false));
+            else if (UpdateManager.Instance.UpdateAvailable)
+                window.Open(new UpdatePresenter(window));
             else
                 window.NavigateHome();
         }

@@ -1,7 +1,8 @@
 // Stands in for Windows.Devices.Bluetooth: the system's Bluetooth adapter (present when there is a
-// radio) and the Bluetooth LE device found by its address, both from BluetoothStack.
+// radio) and the Bluetooth LE device found by its address, with its glucose service, all from BluetoothStack.
 using System;
 using System.Linq;
+using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Devices.Enumeration;
 using Windows.Foundation;
 
@@ -25,6 +26,10 @@ namespace Windows.Devices.Bluetooth
 
         // The filter that picks the meters' device entries (see DeviceInformation.Find).
         public static string GetDeviceSelector() => "BluetoothLE";
+
+        // The meter offers the glucose service only.
+        public GattDeviceService GetGattService(Guid serviceUuid) =>
+            serviceUuid == GattServiceUuids.Glucose ? new GattDeviceService(BluetoothStack.Meters().First(m => m.Address == DeviceInformation.Address)) : null;
 
         public static IAsyncOperation<BluetoothLEDevice> FromBluetoothAddressAsync(ulong bluetoothAddress) =>
             new AsyncOperation<BluetoothLEDevice>(() => new BluetoothLEDevice(

@@ -2,6 +2,8 @@
 // environment variable BLUETOOTH_DEVICES_FILE holds one meter a line, fields separated by spaces:
 //   <local name> <48-bit address in hex, colons optional> <signal in dBm> <paired|unpaired> <short ids of the glucose service's characteristics, hex, comma separated>
 //   e.g. Contour7830H6543210 C8:FD:19:4A:B2:01 -58 paired 2A18,2A51,2A34,2A52
+// and, last, the records the meter has stored: records=<sequence number>@<yyyyMMddHHmm>@<mg/dL>@<meal>;...
+// with the meal as the glucose profile numbers it: 0 none, 1 before, 2 after a meal, 3 fasting, 4 casual, 5 bedtime.
 // No variable or no file: no radio and no meters. Pairing a meter writes "paired" back to its line.
 using System;
 using System.Collections.Generic;
@@ -24,7 +26,10 @@ namespace Windows.Devices.Bluetooth
         public ulong Address => Convert.ToUInt64(_fields[1].Replace(":", ""), 16);
         public short Signal => short.Parse(_fields[2]);
         public bool Paired { get => _fields[3] == "paired"; set => _fields[3] = value ? "paired" : "unpaired"; }
-        public IEnumerable<ushort> Characteristics => _fields.Skip(4).SelectMany(f => f.Split(',')).Select(id => Convert.ToUInt16(id, 16));
+        public IEnumerable<ushort> Characteristics => _fields.Skip(4).Where(f => !f.StartsWith(RecordsField)).SelectMany(f => f.Split(',')).Select(id => Convert.ToUInt16(id, 16));
+        public IEnumerable<string[]> Records => _fields.Where(f => f.StartsWith(RecordsField))
+            .SelectMany(f => f.Substring(RecordsField.Length).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)).Select(r => r.Split('@'));
+        private const string RecordsField = "records=";
 
         // The meter's entry as a device, and the entry of its glucose service.
         public string DeviceId => "BluetoothLE#" + Address.ToString("x12");

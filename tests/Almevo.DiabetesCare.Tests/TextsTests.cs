@@ -1,9 +1,10 @@
+using Almevo.DiabetesCare.DomainModel.Repositories;
 using Almevo.DiabetesCare.Globalization;
 using Xunit;
 
 namespace Almevo.DiabetesCare.Tests
 {
-    public class TextsTests : ILocTechRes
+    public class TextsTests : DatabaseTest, ILocTechRes
     {
         [Fact]
         public void TextsFollowTheChosenLanguage()
@@ -14,6 +15,8 @@ namespace Almevo.DiabetesCare.Tests
             GlobalizationService.CurrentCultureName = "pl-PL";
             Assert.Equal("pl-PL", GlobalizationService.CurrentCultureName);
             Assert.Equal("Ustawienia", LocalizedTechnicalTextsService.Loc("TxtSettings"));
+            // Kept for the next start.
+            Assert.Equal("pl-PL", new SettingsRepository(Factory).GetKey("Language"));
         }
     }
 }

@@ -1,12 +1,15 @@
 using System;
 using System.Globalization;
-using System.Threading;
+using Almevo.DiabetesCare.Commons.Repositories;
+using Almevo.DiabetesCare.DomainModel.Repositories;
+using Almevo.DiabetesCare.DomainModel.Repositories.Infrastructure;
 using Almevo.DiabetesCare.Globalization.MetricsLocalization.Configurations;
 
 namespace Almevo.DiabetesCare.Globalization
 {
     /// <summary>
-    /// The program's language. The texts exist in "en-US" (the default) and "pl-PL".
+    /// The program's language and units, kept in the settings. The texts exist in "en-US" (the
+    /// default) and "pl-PL".
     /// </summary>
     public static class GlobalizationService
     {
@@ -14,13 +17,13 @@ namespace Almevo.DiabetesCare.Globalization
 
         public static MetricsConfiguration MetricsConfig
         {
-            get { throw new NotImplementedException(); }
+            get { return new MetricsConfiguration(Settings); }
         }
 
         /// <summary>
         /// The culture last set here; until one is set, the UI culture the program started with.
-        /// Kept apart from the threads' cultures: a thread that set its own culture (the UI
-        /// thread, when the culture is set on it) does not follow a change made on another one.
+        /// Kept apart from the threads' cultures: a thread that set its own culture does not follow
+        /// a change made on another one.
         /// </summary>
         public static CultureInfo CurrentCultureInfo
         {
@@ -28,8 +31,8 @@ namespace Almevo.DiabetesCare.Globalization
         }
 
         /// <summary>
-        /// Setting it switches the default culture of new threads and the culture of the
-        /// calling thread.
+        /// Setting it switches the culture of every thread that has not set its own, the UI thread
+        /// too, and keeps the choice in the settings, where the start reads it.
         /// </summary>
         public static string CurrentCultureName
         {
@@ -40,8 +43,7 @@ namespace Almevo.DiabetesCare.Globalization
                 _currentCulture = culture;
                 CultureInfo.DefaultThreadCurrentCulture = culture;
                 CultureInfo.DefaultThreadCurrentUICulture = culture;
-                Thread.CurrentThread.CurrentCulture = culture;
-                Thread.CurrentThread.CurrentUICulture = culture;
+                Settings.SetKey("Language", value);
             }
         }
 
@@ -52,7 +54,12 @@ namespace Almevo.DiabetesCare.Globalization
 
         public static void ResetMetricsConfiguration()
         {
-            throw new NotImplementedException();
+            MetricsConfig.Reset();
+        }
+
+        private static ISettingsRepository Settings
+        {
+            get { return new SettingsRepository(new NHibernateFactory()); }
         }
     }
 }

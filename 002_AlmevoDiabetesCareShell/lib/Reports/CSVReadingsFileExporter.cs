@@ -1,5 +1,7 @@
-using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 
 namespace Almevo.DiabetesCare.Reports
@@ -13,9 +15,14 @@ namespace Almevo.DiabetesCare.Reports
             _separator = separator;
         }
 
+        /// <summary>
+        /// A header line, then one line a reading.
+        /// </summary>
         public void Export(IList<Reading> readings, string fileName)
         {
-            throw new NotImplementedException();
+            File.WriteAllLines(fileName, new[] { ReportRow.FileHeader }
+                                             .Concat(readings.Select(r => new ReportRow(r, null).FileCells()))
+                                             .Select(cells => string.Join(_separator, cells)), Encoding.UTF8);
         }
     }
 }

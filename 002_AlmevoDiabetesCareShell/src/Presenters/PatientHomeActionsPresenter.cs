@@ -101,7 +101,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
         {
             get
             {
-                return new DelegateCommand(() => _appContext.Open<DeviceDownloadWizardPresenter>(
+                return new DelegateCommand(() => OpenDownloadWizard(
                                                      DeviceDownloadWizardPresenter.GetInstance(ApplicationContext,
                                                                                                SourceView.PatientHomeActions, _patient.Id,
                                                                                                _networkRepository, new PatientHomeFactory(),
@@ -114,13 +114,26 @@ namespace Almevo.DiabetesCare.Shell.Presenters
         {
             get
             {
-                return new DelegateCommand(() => _appContext.Open<DeviceDownloadWizardPresenter>(
+                return new DelegateCommand(() => OpenDownloadWizard(
                                                     DeviceDownloadWizardPresenter.GetInstance(ApplicationContext,
                                                                                               SourceView.PatientHomeActions, _patient.Id,
                                                                                               _networkRepository, new PatientHomeFactory(),
                                                                                               false, true)),
                                            () => ContourWirelessDriverLoader.BluetoothAllowed());
             }
+        }
+
+        /// <summary>
+        /// The readings have changed once the wizard has stored a download.
+        /// </summary>
+        private void OpenDownloadWizard(DeviceDownloadWizardPresenter wizard)
+        {
+            wizard.ReadingsStored += (sender, e) =>
+                {
+                    if (ReadingsUpdated != null)
+                        ReadingsUpdated(this, e);
+                };
+            _appContext.Open(wizard);
         }
 
         public ICommand ExportDataCommand

@@ -4,7 +4,8 @@ using System.Configuration;
 namespace Almevo.DiabetesCare.Shell.Properties
 {
     /// <summary>
-    /// This station's database sharing settings, kept per user and written by Save().
+    /// This station's database sharing settings and update folder, kept per user and written by
+    /// Save(); Shell.exe.config gives them their first values.
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
@@ -69,6 +70,17 @@ namespace Almevo.DiabetesCare.Shell.Properties
         {
             get { return (Guid)this["StationUid"]; }
             set { this["StationUid"] = value; }
+        }
+
+        /// <summary>
+        /// The folder that stands in for the update server.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string UpdateFolder
+        {
+            get { return (string)this["UpdateFolder"]; }
+            set { this["UpdateFolder"] = value; }
         }
     }
 }

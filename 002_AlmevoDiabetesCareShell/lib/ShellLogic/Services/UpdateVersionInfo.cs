@@ -5,7 +5,7 @@ namespace Almevo.DiabetesCare.ShellLogic.Services
     /// <summary>
     /// What the update server offers.
     /// </summary>
-    internal class UpdateVersionInfo
+    public class UpdateVersionInfo
     {
         public Version LatestVersion { get; set; }
     }

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Almevo.DiabetesCare.ShellLogic.Views
+{
+    public partial class WizardView : UserControl
+    {
+        public WizardView()
+        {
+            InitializeComponent();
+        }
+    }
+}
