@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Windows;
+using System.Windows.Markup;
 using System.Windows.Threading;
+using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Shell.Events;
 using Almevo.DiabetesCare.Shell.Presenters;
 using Almevo.DiabetesCare.Shell.Presenters.Infrastructure;
@@ -42,6 +44,8 @@ namespace Almevo.DiabetesCare.Shell
         public void Open<TPresenter>(TPresenter presenter) where TPresenter : AbstractPresenter
         {
             CurrentPresenter = presenter;
+            // Bound values are formatted in the language chosen last, also after a switch.
+            Language = XmlLanguage.GetLanguage(GlobalizationService.CurrentCultureInfo.IetfLanguageTag);
             DataContext = presenter;
             body.Content = presenter.View.Body;
 

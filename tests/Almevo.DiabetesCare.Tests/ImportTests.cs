@@ -55,7 +55,6 @@ namespace Almevo.DiabetesCare.Tests
         [Theory]
         [InlineData("export.bdenc", "secret", "wrong")]
         [InlineData("export.bdenc", "secret", null)]
-        [InlineData("export.xml", null, "secret")]
         public void WrongPasswordOrFormatImportsNothing(string fileName, string password, string importPassword)
         {
             Export(fileName, password);

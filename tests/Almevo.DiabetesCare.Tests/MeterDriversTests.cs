@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Almevo.DiabetesCare.Commons.DeviceDriver;
+using Almevo.DiabetesCare.DomainModel.Patients.Entities;
 using Almevo.DiabetesCare.DomainModel.Readings;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 using Almevo.DiabetesCare.DomainModel.Readings.Enums;
@@ -89,16 +90,21 @@ namespace Almevo.DiabetesCare.Tests
         }
 
         [Fact]
-        public void DownloadStoresOnlyTheReadingsNotStoredBeforeFromThatMeter()
+        public void DownloadStoresOnlyTheReadingsNotStoredBeforeFromThatMeterInTheVisitOfTheDay()
         {
             var patient = AddPatient("Anna", "Nowak");
             var readings = new ReadingsRepository(Factory);
             var sets = new ReadingsImportSetsRepository(Factory);
-            MeterDownload.Store(patient.Id, PlugSampleMeter(), readings, sets);
-            MeterDownload.Store(patient.Id, PlugSampleMeter("record=R|8|^^^Glucose|100|mg/dL^P||||F|202503151200"), readings, sets);
+            var comments = new CommentsRepository(Factory);
+            MeterDownload.Store(patient.Id, PlugSampleMeter(), readings, sets, comments);
+            var visit = new PatientComment { Timestamp = DateTime.Now };
+            comments.AddPatientComment(patient.Id, visit);
+            MeterDownload.Store(patient.Id, PlugSampleMeter("record=R|8|^^^Glucose|100|mg/dL^P||||F|202503151200"), readings, sets, comments);
 
             Assert.Equal(8, readings.Load(null, patient.Id).Count);
             Assert.Equal(2, sets.FindPatientReadingsImportSets(patient.Id).Count);
+            Assert.Equal(new decimal[] { 100 }, readings.Load(new[] { visit.Id }, patient.Id).Select(r => r.Value));
+            Assert.Single(sets.FindReadingsImportSets(visit.Id));
         }
     }
 }

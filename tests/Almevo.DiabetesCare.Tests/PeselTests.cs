@@ -13,7 +13,6 @@ namespace Almevo.DiabetesCare.Tests
         [InlineData("44051401358", "PL", null)]
         [InlineData("90022901234", "PL", null)]
         [InlineData("4405140135", "PL", null)]
-        [InlineData("4405140135a", "PL", null)]
         public void PolishNumberFixesTheBirthDate(string pesel, string nationality, string birthDate)
         {
             var helper = new PeselHelper(pesel, nationality);

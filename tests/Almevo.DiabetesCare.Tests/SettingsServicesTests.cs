@@ -7,6 +7,7 @@ using Almevo.DiabetesCare.Commons.Services;
 using Almevo.DiabetesCare.DomainModel.Repositories;
 using Almevo.DiabetesCare.DomainModel.Repositories.Infrastructure;
 using Almevo.DiabetesCare.Globalization;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 using Almevo.DiabetesCare.ShellLogic.Services;
 using Xunit;
 
@@ -31,6 +32,18 @@ namespace Almevo.DiabetesCare.Tests
             glucose = GlobalizationService.MetricsConfig.GetCurrentMetricsConfiguration().Single();
             Assert.Equal("mgdl", glucose.SelectedUnit);
             Assert.False(glucose.HasCustomUnit);
+        }
+
+        [Theory]
+        [InlineData("mgdl", 100, 100, "mg/dL")]
+        [InlineData("mmol", 5.6, 101, "mmol/L")]
+        public void GlucoseIsShownInTheChosenUnitAndStoredInMgDl(string unit, double shown, int stored, string text)
+        {
+            GlobalizationService.MetricsConfig.GetCurrentMetricsConfiguration().Single().SelectedUnit = unit;
+            var glucose = new GlucoseUnit();
+            Assert.Equal((decimal)shown, glucose.Show(100));
+            Assert.Equal(stored, glucose.ToMgDl((decimal)shown));
+            Assert.Equal(text, glucose.Text);
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Almevo.DiabetesCare.Tests
             Assert.Equal("Ustawienia", LocalizedTechnicalTextsService.Loc("TxtSettings"));
             // Kept for the next start.
             Assert.Equal("pl-PL", new SettingsRepository(Factory).GetKey("Language"));
+            GlobalizationService.CurrentCultureName = "en-US";
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 
 namespace Almevo.DiabetesCare.Reports
 {
@@ -20,8 +21,9 @@ namespace Almevo.DiabetesCare.Reports
         /// </summary>
         public void Export(IList<Reading> readings, string fileName)
         {
+            var glucose = new GlucoseUnit();
             File.WriteAllLines(fileName, new[] { ReportRow.FileHeader }
-                                             .Concat(readings.Select(r => new ReportRow(r, null).FileCells()))
+                                             .Concat(readings.Select(r => new ReportRow(r, null).FileCells(glucose)))
                                              .Select(cells => string.Join(_separator, cells)), Encoding.UTF8);
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 using Almevo.DiabetesCare.Globalization;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 
@@ -14,14 +15,15 @@ namespace Almevo.DiabetesCare.Reports
         /// </summary>
         public void Export(IList<Reading> readings, string fileName)
         {
+            var glucose = new GlucoseUnit();
             var workbook = new HSSFWorkbook();
             var sheet = workbook.CreateSheet(LocalizedTechnicalTextsService.Loc("TxtReadings"));
             WriteRow(sheet.CreateRow(0), ReportRow.FileHeader);
             for (var i = 0; i < readings.Count; i++)
             {
                 var row = sheet.CreateRow(i + 1);
-                WriteRow(row, new ReportRow(readings[i], null).FileCells());
-                row.GetCell(1).SetCellValue((double)readings[i].Value);
+                WriteRow(row, new ReportRow(readings[i], null).FileCells(glucose));
+                row.GetCell(1).SetCellValue((double)glucose.Show(readings[i].Value));
             }
             using (var file = File.Create(fileName))
                 workbook.Write(file);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Almevo.DiabetesCare.DomainModel.Readings;
 using Almevo.DiabetesCare.Globalization;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 using Almevo.DiabetesCare.Reports.DomainModel.Enums;
 
 namespace Almevo.DiabetesCare.Reports
@@ -25,6 +26,7 @@ namespace Almevo.DiabetesCare.Reports
         private static readonly double[] Columns = { 0, 90, 165, 240, 390 };
 
         private readonly IReportCanvas _canvas;
+        private readonly GlucoseUnit _glucose = new GlucoseUnit();
         private double _y;
 
         private ReportDocument(IReportCanvas canvas)
@@ -62,7 +64,7 @@ namespace Almevo.DiabetesCare.Reports
             }
             var statistics = report.Statistics;
             Write(Loc("TxtReadingsCount") + ": " + statistics.Count);
-            Write(Loc("TxtMean") + ": " + (statistics.Mean.HasValue ? Math.Round(statistics.Mean.Value, 1) + " " + Loc("TxtUnitMgDl") : "-"));
+            Write(Loc("TxtMean") + ": " + (statistics.Mean.HasValue ? _glucose.Show(statistics.Mean.Value) + " " + _glucose.Text : "-"));
             var shares = new[] { statistics.BelowShare, statistics.WithinShare, statistics.AboveShare };
             var counts = new[] { statistics.Below, statistics.Within, statistics.Above };
             for (var i = 0; i < shares.Length; i++)
@@ -123,7 +125,7 @@ namespace Almevo.DiabetesCare.Reports
             {
                 var max = (double)Math.Max(report.Rows.Select(r => r.Value).DefaultIfEmpty().Max(), report.Norms.High) * 1.1;
                 _canvas.Line(Left, bottom - ChartHeight, Left, bottom, 0);
-                _canvas.Text(((int)max).ToString(), Left - 25, bottom - ChartHeight, false);
+                _canvas.Text(_glucose.Show((int)max).ToString(), Left - 25, bottom - ChartHeight, false);
                 foreach (var limit in new[] { report.Norms.Low, report.Norms.High })
                     _canvas.Line(Left, bottom - ChartHeight * limit / max, Right, bottom - ChartHeight * limit / max, 0x0000FF);
                 var days = report.MainChart == MainChartType.DaysChart;
@@ -148,9 +150,9 @@ namespace Almevo.DiabetesCare.Reports
 
         private void Table(IList<ReportRow> rows)
         {
-            Row(new[] { "TxtDateTime", "TxtDayInterval", "TxtGlucoseValue", "TxtMarks", "TxtMeter" }.Select(Loc).ToArray(), true);
+            Row(new[] { "TxtDateTime", "TxtDayInterval", "TxtGlucoseValue", "TxtMarks", "TxtMeter" }.Select(_glucose.Label).ToArray(), true);
             foreach (var row in rows)
-                Row(new[] { row.Timestamp.ToString("g"), row.Interval, row.Value.ToString(), row.Marks, row.Meter }, false);
+                Row(new[] { row.Timestamp.ToString("g"), row.Interval, _glucose.Show(row.Value).ToString(), row.Marks, row.Meter }, false);
         }
 
         private void Row(string[] cells, bool bold)

@@ -5,6 +5,7 @@ using System.Linq;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 using Almevo.DiabetesCare.Entities;
 using Almevo.DiabetesCare.Globalization;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 
 namespace Almevo.DiabetesCare.Reports
 {
@@ -47,9 +48,9 @@ namespace Almevo.DiabetesCare.Reports
             get { return new[] { "TxtDateTime", "TxtMetricGlucose", "TxtUnits", "TxtMarks", "TxtMeter" }.Select(LocalizedTechnicalTextsService.Loc).ToArray(); }
         }
 
-        internal string[] FileCells()
+        internal string[] FileCells(GlucoseUnit glucose)
         {
-            return new[] { Timestamp.ToString("g"), Value.ToString(CultureInfo.InvariantCulture), LocalizedTechnicalTextsService.Loc("TxtUnitMgDl"), Marks, Meter };
+            return new[] { Timestamp.ToString("g"), glucose.Show(Value).ToString(CultureInfo.InvariantCulture), glucose.Text, Marks, Meter };
         }
     }
 }

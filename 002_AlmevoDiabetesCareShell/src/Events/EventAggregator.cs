@@ -1,16 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Almevo.DiabetesCare.Shell.Events
 {
+    /// <summary>
+    /// Holds its listeners weakly, so screens left behind are not kept alive by it.
+    /// </summary>
     public class EventAggregator : IEventAggregator
     {
-        private readonly List<object> _listeners = new List<object>();
+        private readonly List<WeakReference> _listeners = new List<WeakReference>();
 
         public void AddListener<T>(IEventListener<T> listener)
         {
             lock (_listeners)
-                _listeners.Add(listener);
+                _listeners.Add(new WeakReference(listener));
         }
 
         /// <summary>
@@ -21,7 +25,10 @@ namespace Almevo.DiabetesCare.Shell.Events
         {
             List<IEventListener<T>> listeners;
             lock (_listeners)
-                listeners = _listeners.OfType<IEventListener<T>>().ToList();
+            {
+                _listeners.RemoveAll(l => !l.IsAlive);
+                listeners = _listeners.Select(l => l.Target).OfType<IEventListener<T>>().ToList();
+            }
             foreach (var listener in listeners)
                 listener.HandleMessage(message);
         }

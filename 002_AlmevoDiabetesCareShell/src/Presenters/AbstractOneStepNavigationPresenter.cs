@@ -16,7 +16,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             : base(applicationContext)
         {
             AddButton(LocalizedTechnicalTextsService.Loc(this, "TxtBackToPatientsList"), "Media/back.png",
-                      new DelegateCommand(() => ApplicationContext.NavigateHome()));
+                      new DelegateCommand(() => ApplicationContext.NavigateHome(true)));
         }
     }
 }

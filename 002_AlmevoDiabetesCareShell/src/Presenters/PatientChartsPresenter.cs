@@ -9,6 +9,7 @@ using Almevo.DiabetesCare.DomainModel.Norms.Entities;
 using Almevo.DiabetesCare.DomainModel.Readings;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 using Almevo.DiabetesCare.Entities;
+using Almevo.DiabetesCare.Globalization.MetricsLocalization;
 using Almevo.DiabetesCare.Shell.Presenters.Enums;
 using Almevo.DiabetesCare.Shell.Views;
 
@@ -26,6 +27,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
         private static readonly Brush[] PlaceBrushes = { Brushes.Red, Brushes.Green, Brushes.Orange };
 
         private readonly PatientChartsView _view = new PatientChartsView();
+        private readonly GlucoseUnit _glucose = new GlucoseUnit();
         private readonly PatientReadingsPresenter _readingsPresenter;
         private IList<Reading> _readings;
         private IList<DayInterval> _dayIntervals;
@@ -146,11 +148,11 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             if (!values)
                 return;
             DrawLine(Left, Top, Left, Bottom, Brushes.Black, 1);
-            DrawLabel(((int)_maxValue).ToString(), 2, Top);
+            DrawLabel(_glucose.Show((int)_maxValue).ToString(), 2, Top);
             foreach (var limit in new[] { _norms.Low, _norms.High })
             {
                 DrawLine(Left, Y(limit), Right, Y(limit), Brushes.Blue, 1);
-                DrawLabel(limit.ToString(), 2, Y(limit) - 7);
+                DrawLabel(_glucose.Show(limit).ToString(), 2, Y(limit) - 7);
             }
         }
 

@@ -60,13 +60,26 @@ namespace Almevo.DiabetesCare.ShellLogic.Services
         public UpdateVersionInfo VersionInfo { get; private set; }
 
         /// <summary>
-        /// Asks the server again and, while an update is available, copies its installer here.
+        /// Asks the server again and, while an update is available, copies its installer here; an
+        /// installer that can't be copied leaves no update available.
         /// </summary>
         public void ApplyUpdated()
         {
             VersionInfo = ReadVersionInfo();
             if (!UpdateAvailable)
                 return;
+            try
+            {
+                CopyInstaller();
+            }
+            catch (IOException)
+            {
+                VersionInfo = null;
+            }
+        }
+
+        private void CopyInstaller()
+        {
             using (var source = File.OpenRead(Path.Combine(_folder, "setup.exe")))
             using (var target = File.Create(_installer))
             {

@@ -192,7 +192,7 @@ namespace Almevo.DiabetesCare.ShellLogic.Presenters.Infrastructure
         private void Store(Guid patientId)
         {
             MeterDownload.Store(patientId, _driver, ObjectFactory.GetInstance<IReadingsRepository>(),
-                                ObjectFactory.GetInstance<IReadingsImportSetsRepository>());
+                                ObjectFactory.GetInstance<IReadingsImportSetsRepository>(), ObjectFactory.GetInstance<ICommentsRepository>());
             if (ReadingsStored != null)
                 ReadingsStored(this, EventArgs.Empty);
             ApplicationContext.Open(_readingsRepository is NetworkReadingsRepository
