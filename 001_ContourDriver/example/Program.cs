@@ -21,13 +21,14 @@ namespace ContourDriver.Example
             }
 
             var meter = OnyxMeter.Instance;
-            Print(meter.ReadDeviceConfig());
+            var config = meter.ReadDeviceConfig();
+            Print(config);
 
             foreach (var record in meter.ReadAll())
                 Console.WriteLine("Record: " + record);
 
             meter.SetTimeAndDate(DateTime.Now);
-            meter.SetNorms(80, 170, 90, 130, UnitsMode.MgDl);
+            meter.SetNorms(80, 170, 90, 130, config.UnitsMode);
             meter.SetDeviceOption(DeviceConfigOptions.MeterSound, true);
             Print(meter.ReadDeviceConfig());
             return 0;

@@ -19,8 +19,14 @@ service.StartWatching();
 Thread.Sleep(4000);
 service.StopWatching();
 service.StopSearchingNearbyDevices();
+if (found.Count == 0)
+{
+    Console.WriteLine("No meter found (set BLUETOOTH_DEVICES_FILE to a devices file).");
+    return 1;
+}
 
 var byAddress = found.Values.First();
 Console.WriteLine($"Pair {byAddress.Name} by address {byAddress.BluetoothAddress:X12}: " + service.PairDeviceByBluetoothAddress(byAddress.BluetoothAddress));
 var byName = found.Values.Last();
 Console.WriteLine($"Pair {byName.Name} by name: " + service.PairDevice(byName.Name));
+return 0;

@@ -19,9 +19,9 @@ namespace ContourDriver.Tests
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
         private readonly OnyxMeter _meter = OnyxMeter.Instance;
 
-        private void Plug(string units = "0", string norms = "070080180140", string limits = "50250", params string[] records)
+        private void Plug(string units = "0", string norms = "070080180140", string limits = "50250", string options = "5", params string[] records)
         {
-            File.WriteAllLines(_file, new[] { "path=test-" + Guid.NewGuid(), "vendor=1A79", "A=0", "a=0", "C=5", "D=250314",
+            File.WriteAllLines(_file, new[] { "path=test-" + Guid.NewGuid(), "vendor=1A79", "A=0", "a=0", "C=" + options, "D=250314",
                 "T=0930", "S=07803H1234567", "U=" + units, "X=" + norms, "V=" + limits, "M=8" }.Concat(records.Select(r => "record=" + r)));
             Environment.SetEnvironmentVariable("ONYX_METER_FILE", _file);
         }
@@ -93,16 +93,18 @@ namespace ContourDriver.Tests
         }
 
         [Theory]
-        [InlineData(DeviceConfigOptions.Light, true, true, true, true, false)]
-        [InlineData(DeviceConfigOptions.MeterSound, false, true, false, false, false)]
-        [InlineData(DeviceConfigOptions.TimeFormat, true, true, false, true, true)]
-        [InlineData(DeviceConfigOptions.DateFormat, true, false, false, true, false)]
-        public void SetDeviceOptionChangesOneSetting(DeviceConfigOptions option, bool state, bool done,
+        [InlineData("5", DeviceConfigOptions.Light, true, true, true, true, false)]
+        [InlineData("5", DeviceConfigOptions.MeterSound, false, true, false, false, false)]
+        [InlineData("2", DeviceConfigOptions.MeterSound, true, true, false, true, true)]
+        [InlineData("5", DeviceConfigOptions.TimeFormat, true, true, false, true, true)]
+        [InlineData("5", DeviceConfigOptions.DateFormat, true, false, false, true, false)]
+        public void SetDeviceOptionChangesOneSetting(string options, DeviceConfigOptions option, bool state, bool done,
             bool light, bool sound, bool twentyFourHour)
         {
-            Plug();
+            Plug(options: options);
             Assert.True(DiscoverOnyxMeter.IsOnyxConnected());
-            Assert.Equal(DeviceConfigOptions.MeterSound | DeviceConfigOptions.TimeFormat, _meter.GetSupportConfigOptions());
+            if (!done)
+                Assert.Equal(DeviceConfigOptions.MeterSound | DeviceConfigOptions.TimeFormat, _meter.GetSupportConfigOptions());
             Assert.Equal(done, _meter.SetDeviceOption(option, state));
             var config = _meter.ReadDeviceConfig();
             Assert.Equal(new[] { light, sound, twentyFourHour }, new[] { config.LightOn, config.SoundOn, config.TwentyFourHourTime });

@@ -634,12 +634,10 @@ namespace ContourDriver.Onyx
                             break;
                         case DeviceConfigOptions.MeterSound:
                             {
-                                // Read-modify-write of the option bits. The string is not padded
-                                // here, so the indexes need a stored value of at least 4 (three
-                                // binary digits). Otherwise the index throws and false is
-                                // returned.
+                                // Read-modify-write of the option bits, padded to three binary
+                                // digits as ReadDeviceConfig reads them.
                                 var settingsBits = Convert.ToString(int.Parse(ReadConfigValue("C", string.Empty)), 2).
-                                ToCharArray();
+                                PadLeft(3, '0').ToCharArray();
                                 settingsBits[2] = (newState ? '1' : '0');
                                 ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
                                 break;
@@ -647,7 +645,7 @@ namespace ContourDriver.Onyx
                         case DeviceConfigOptions.TimeFormat:
                             {
                                 var settingsBits = Convert.ToString(int.Parse(ReadConfigValue("C", string.Empty)), 2).
-                                ToCharArray();
+                                PadLeft(3, '0').ToCharArray();
                                 settingsBits[1] = (newState ? '1' : '0');
                                 ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
                                 break;
