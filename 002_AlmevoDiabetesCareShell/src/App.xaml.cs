@@ -64,9 +64,10 @@ namespace Almevo.DiabetesCare.Shell
             // The program starts in the language chosen in the settings, until one is chosen (or
             // while the database is out of reach) in the language of the user's system; WPF is
             // told it too, since it formats bound values in en-US otherwise.
-            if (joined == JoiningDatabaseResult.OKfinished)
-                GlobalizationService.CurrentCultureName = ObjectFactory.GetInstance<ISettingsRepository>()
-                    .GetKey("Language", CultureInfo.CurrentUICulture.Name);
+            var language = joined == JoiningDatabaseResult.OKfinished
+                ? ObjectFactory.GetInstance<ISettingsRepository>().GetKey("Language") : string.Empty;
+            if (language.Length > 0)
+                GlobalizationService.CurrentCultureName = language;
             FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
                 new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(GlobalizationService.CurrentCultureInfo.IetfLanguageTag)));
 

@@ -2,10 +2,13 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Threading;
+using Almevo.DiabetesCare.Commons;
+using Almevo.DiabetesCare.DomainModel.Locks.Enums;
 using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Shell.Events;
 using Almevo.DiabetesCare.Shell.Presenters;
 using Almevo.DiabetesCare.Shell.Presenters.Infrastructure;
+using StructureMap;
 
 namespace Almevo.DiabetesCare.Shell
 {
@@ -75,11 +78,28 @@ namespace Almevo.DiabetesCare.Shell
         /// </summary>
         public void NavigateHome(bool refresh = false)
         {
+            ReleasePatientLock();
             if (_homePresenter == null)
                 _homePresenter = new HomePresenter(this);
             else if (refresh)
                 _homePresenter.Refresh();
             Open(_homePresenter);
+        }
+
+        protected override void OnClosed(System.EventArgs e)
+        {
+            base.OnClosed(e);
+            ReleasePatientLock();
+        }
+
+        /// <summary>
+        /// The patient opened is held while it is open; other stations may open it once this one
+        /// is back on the patient list or closed.
+        /// </summary>
+        private void ReleasePatientLock()
+        {
+            if (_databaseSharingConfig.IsSharing)
+                ObjectFactory.GetInstance<ILocksManagementService>().ReleaseLock(_databaseSharingConfig.StationUid, LockObjectType.Patient);
         }
 
         /// <summary>

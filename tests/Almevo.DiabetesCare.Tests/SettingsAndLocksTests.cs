@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Almevo.DiabetesCare.Commons;
 using Almevo.DiabetesCare.DomainModel.Locks.Enums;
 using Almevo.DiabetesCare.DomainModel.Repositories;
@@ -40,8 +41,20 @@ namespace Almevo.DiabetesCare.Tests
             Assert.True(service.AccuireLock(b, patient1, patient));
             Assert.False(service.AccuireLock(b, patient2, patient));
 
+            // Back on the patient list, a station frees what it held.
+            service.ReleaseLock(b, patient);
+            Assert.Empty(locks.ListLockedObjectsIds(a, patient));
+            Assert.True(service.AccuireLock(a, patient1, patient));
+
             LocksManagementService.Disable();
-            Assert.True(service.AccuireLock(b, patient2, patient));
+            try
+            {
+                Assert.True(service.AccuireLock(b, patient1, patient));
+            }
+            finally
+            {
+                typeof(LocksManagementService).GetField("_disabled", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            }
         }
     }
 }

@@ -44,5 +44,20 @@ namespace Almevo.DiabetesCare.Commons
                 return true;
             }
         }
+
+        /// <summary>
+        /// Frees what the station holds of a kind, when it leaves the object or closes.
+        /// </summary>
+        public void ReleaseLock(Guid stationUid, LockObjectType objectType)
+        {
+            if (_disabled)
+                return;
+            using (var session = _factory.OpenSession())
+            using (var transaction = session.BeginTransaction())
+            {
+                session.Query<Lock>().Where(l => l.StationUid == stationUid && l.ObjectType == objectType).Delete();
+                transaction.Commit();
+            }
+        }
     }
 }

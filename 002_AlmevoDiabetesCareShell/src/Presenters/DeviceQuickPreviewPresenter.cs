@@ -135,7 +135,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
 
         public DateTime ReadingsMaxDate { get; set; }
 
-        private bool _afterMealToggled;
+        private bool _afterMealToggled = true;
 
         public bool AfterMealToggled
         {
@@ -150,7 +150,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             }
         }
 
-        private bool _beforeMealToggled ;
+        private bool _beforeMealToggled = true;
         public bool BeforeMealToggled
         {
             get { return _beforeMealToggled; }
@@ -162,7 +162,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             }
         }
 
-        private bool _noMarkToggled;
+        private bool _noMarkToggled = true;
         public bool NoMarkToggled
         {
             get { return _noMarkToggled; }
@@ -174,7 +174,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             }
         }
 
-        private bool _fastingToggled;
+        private bool _fastingToggled = true;
         public bool FastingToggled
         {
             get { return _fastingToggled; }
@@ -186,7 +186,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             }
         }
 
-        private bool _logbookToggled;
+        private bool _logbookToggled = true;
         public bool LogbookToggled
         {
             get { return _logbookToggled; }

@@ -270,6 +270,11 @@ namespace Almevo.DiabetesCare.Shell.Presenters
         public override void Refresh()
         {
             base.Refresh();
+            // An export made meanwhile hides the reminder.
+            NotificationVisibility = false;
+            if (!ApplicationContext.DatabaseSharingConfig.IsInClientMode)
+                CheckNotification();
+            this.OnPropertyChanged(e => e.NotificationVisibility);
             LoadPatients();
         }
 

@@ -45,7 +45,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             // The filter toggles change the readings without changing the range.
             System.ComponentModel.PropertyChangedEventManager.AddHandler(readingsPresenter, (sender, e) =>
                 {
-                    _readings = readingsPresenter.RawReadings;
+                    _readings = _readingsPresenter.RawReadings;
                     ReDraw();
                 }, "RawReadings");
             SetView(_view);

@@ -22,7 +22,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
         private readonly Guid _patientId;
         private readonly IReadingsRepository _readingsRepository;
         private readonly INormRepository _normRepository;
-        private readonly HashSet<DeviceType> _hiddenDevices = new HashSet<DeviceType>();
+        private readonly HashSet<DeviceType> _shownDevices = new HashSet<DeviceType>();
         private IList<Reading> _loaded;
         private IList<Guid> _selectedVisitsFilter;
         private DateTime? _fromDate;
@@ -159,18 +159,22 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             MaxDate = _loaded.Select(r => (DateTime?)r.Timestamp).LastOrDefault();
         }
 
+        /// <summary>
+        /// The meter toggles start off with every meter shown: once one is on, only the meters
+        /// toggled on are shown.
+        /// </summary>
         private void ShowDevice(DeviceType deviceType, bool visible)
         {
             if (visible)
-                _hiddenDevices.Remove(deviceType);
+                _shownDevices.Add(deviceType);
             else
-                _hiddenDevices.Add(deviceType);
+                _shownDevices.Remove(deviceType);
             Filter();
         }
 
         /// <summary>
-        /// Whole days of the range; a reading with a hidden mark or from a hidden meter is left
-        /// out.
+        /// Whole days of the range; a reading with a hidden mark or from a meter not shown is
+        /// left out.
         /// </summary>
         private void Filter()
         {
@@ -178,7 +182,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                              && (_toDate == null || r.Timestamp.Date <= _toDate.Value.Date)
                                              && (_afterMeal || !r.AfterMeal) && (_beforeMeal || !r.BeforeMeal)
                                              && (_noMark || !r.NoMark) && (_fasting || !r.Fasting) && (_logbook || !r.Logbook)
-                                             && !_hiddenDevices.Contains(r.DeviceType))
+                                             && (_shownDevices.Count == 0 || _shownDevices.Contains(r.DeviceType)))
                                  .ToList();
             OnPropertyChanged("RawReadings");
         }

@@ -61,6 +61,10 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                     var confirmationView = new ConfirmDeleteVisit();
                     if (confirmationView.ShowDialog() == true)
                     {
+                        // Held in memory too with the cache on, the visit's readings go from
+                        // there through the readings repository.
+                        foreach (var importSet in ImportSets)
+                            _readingsRepository.RemoveReadingsByVisitAndDevice(_visit.Id, importSet.DeviceSerialNumber);
                         _visitsRepository.Delete(_visit.Id);
                         // true is passed after a deletion; BackToVisits passes false.
                         _patientHomePresenter.GoToVisitsList(true);
