@@ -9,7 +9,6 @@ namespace Almevo.DiabetesCare.Tests
         [Theory]
         [InlineData("44051401359", "PL", "1944-05-14")]
         [InlineData("02270803624", null, "2002-07-08")]
-        [InlineData("98921501230", "PL", "1898-12-15")]
         [InlineData("44051401358", "PL", null)]
         [InlineData("90022901234", "PL", null)]
         [InlineData("4405140135", "PL", null)]

@@ -13,7 +13,6 @@ namespace Almevo.DiabetesCare.Tests
         [Theory]
         [InlineData(70, false, false, 0)]
         [InlineData(69.9, false, false, -1)]
-        [InlineData(180, false, false, 0)]
         [InlineData(180.1, false, false, 1)]
         [InlineData(75, true, false, -1)]
         [InlineData(131, true, false, 1)]

@@ -30,7 +30,6 @@ namespace Almevo.DiabetesCare.Tests
         /// </summary>
         [Theory]
         [InlineData("database")]
-        [InlineData("network")]
         [InlineData("memory")]
         public void RepositoryAnswersFlagsDatesAndSummaryOfTheReadings(string kind)
         {
@@ -42,7 +41,7 @@ namespace Almevo.DiabetesCare.Tests
                 var sets = new ReadingsImportSetsRepository(Factory);
                 sets.Save(new ReadingsImportSet { PatientId = id }, Download());
                 sets.Save(new ReadingsImportSet { PatientId = AddPatient("Anna", "Nowak").Id }, new[] { new Reading { Timestamp = Day.AddDays(9), Logbook = true } });
-                repository = kind == "network" ? new NetworkReadingsRepository(id, Factory) : new ReadingsRepository(Factory);
+                repository = new ReadingsRepository(Factory);
             }
 
             Assert.Equal(new[] { true, true, false, false, true, false, false, true },
@@ -84,9 +83,12 @@ namespace Almevo.DiabetesCare.Tests
             Assert.Equal(Day.AddDays(3), readings.GetMaxReadingDateByVisit(new[] { first.Id }));
             Assert.Equal(Day.AddDays(7), readings.GetMinReadingDateByVisit(new[] { second.Id }));
 
-            readings.RemoveReadingsByVisitAndDevice(first.Id, "A");
+            // Withdrawn through the patient's cached readings: gone from memory and database.
+            var cached = new NetworkReadingsRepository(id, Factory);
+            cached.RemoveReadingsByVisitAndDevice(first.Id, "A");
             Assert.Equal("B", sets.FindReadingsImportSets(first.Id).Single().DeviceSerialNumber);
             Assert.Equal(new[] { 70m, 110m }, readings.Load(null, id).Select(r => r.Value));
+            Assert.Equal(new[] { 70m, 110m }, cached.Load(null, id).Select(r => r.Value));
 
             visits.Delete(second.Id);
             Assert.Null(visits.Get(second.Id));

@@ -6,6 +6,7 @@ using Almevo.DiabetesCare.DomainModel.Patients.Entities;
 using Almevo.DiabetesCare.DomainModel.Readings.Entities;
 using Almevo.DiabetesCare.DomainModel.Readings.Enums;
 using Almevo.DiabetesCare.Entities;
+using Almevo.DiabetesCare.Globalization;
 using Almevo.DiabetesCare.Reports;
 using Almevo.DiabetesCare.Reports.DomainModel.Assemblers;
 using Almevo.DiabetesCare.Reports.DomainModel.Enums;
@@ -43,12 +44,12 @@ namespace Almevo.DiabetesCare.Tests
         }
 
         [Theory]
-        [InlineData(ReportType.Economic)]
-        [InlineData(ReportType.Column)]
-        [InlineData(ReportType.Pie)]
-        [InlineData(ReportType.Comments)]
-        [InlineData(ReportType.CommentsReadings)]
-        public void PdfShowsThePatientInEveryReportType(ReportType type)
+        [InlineData(ReportType.Economic, MainChartType.TimeSeriesChart, null)]
+        [InlineData(ReportType.Column, MainChartType.DaysChart, "TxtDaysChart")]
+        [InlineData(ReportType.Pie, MainChartType.ClustersChart, "TxtHypoHyperChart")]
+        [InlineData(ReportType.Comments, MainChartType.TimeSeriesChart, null)]
+        [InlineData(ReportType.CommentsReadings, MainChartType.TimeSeriesChart, null)]
+        public void PdfShowsThePatientInEveryReportType(ReportType type, MainChartType chart, string chartTitle)
         {
             var patient = new Patient { FirstName = "Łucja", LastName = "Kowalska", PESEL = "70010212345" };
             var intervals = new[] { new DayInterval { Name = "Morning", From = TimeSpan.Zero, To = TimeSpan.FromHours(12) },
@@ -56,7 +57,7 @@ namespace Almevo.DiabetesCare.Tests
             var visits = new[] { new PatientComment { Id = VisitId, Timestamp = new DateTime(2024, 3, 3), Text = "Zażółć gęślą jaźń" } };
             var report = type >= ReportType.Comments
                              ? VisitsReportDtoAssembler.Translate(visits, patient, null, null, Readings, intervals)
-                             : ReportDtoAssembler.Translate(Readings, intervals, patient, new ValuesNorm { Low = 70, High = 180 }, null, null, (MainChartType)type);
+                             : ReportDtoAssembler.Translate(Readings, intervals, patient, new ValuesNorm { Low = 70, High = 180 }, null, null, chart);
             var fileName = Path.Combine(_folder, "report.pdf");
 
             PdfReportWriter.Write(report, type, fileName);
@@ -66,6 +67,12 @@ namespace Almevo.DiabetesCare.Tests
                 var text = string.Concat(pdf.GetPages().Select(p => p.Text));
                 Assert.Contains("ŁucjaKowalska", text.Replace(" ", ""));
                 Assert.Equal(type != ReportType.Comments, text.Contains("Evening"));
+                // Column and Pie add the shares' legend and the chosen main chart; only the pie draws curves.
+                var legend = LocalizedTechnicalTextsService.Loc("TxtWithinNorm").Replace(" ", "") + "50";
+                Assert.Equal(chartTitle != null, text.Replace(" ", "").Contains(legend));
+                Assert.Equal(chartTitle != null, chartTitle != null && text.Contains(LocalizedTechnicalTextsService.Loc(chartTitle)));
+                Assert.Equal(type == ReportType.Pie, pdf.GetPages().Any(p => p.ExperimentalAccess.Paths
+                    .Any(path => path.Any(subpath => subpath.Commands.OfType<UglyToad.PdfPig.Core.PdfSubpath.BezierCurve>().Any()))));
             }
         }
 

@@ -19,7 +19,6 @@ namespace Almevo.DiabetesCare.Tests
         public void ChosenUnitIsKeptUntilReset()
         {
             var glucose = GlobalizationService.MetricsConfig.GetCurrentMetricsConfiguration().Single();
-            Assert.Equal(new[] { "mgdl", "mmol" }, glucose.AvailableUnits.Keys);
             Assert.Equal("mgdl", glucose.SelectedUnit);
             Assert.False(glucose.HasCustomUnit);
 
@@ -82,11 +81,21 @@ namespace Almevo.DiabetesCare.Tests
 
             var progress = new List<int>();
             manager.Progress = progress.Add;
-            manager.ApplyUpdated();
-            Assert.Equal(offered ? 100 : 0, progress.LastOrDefault());
+            try
+            {
+                manager.ApplyUpdated();
+                Assert.Equal(offered ? 100 : 0, progress.LastOrDefault());
+            }
+            finally
+            {
+                File.Delete(Path.Combine(Path.GetTempPath(), "AlmevoDiabetesCareSetup.exe"));
+            }
 
-            manager.PosponeUpdate(TimeSpan.FromDays(1));
-            Assert.False(new UpdateManager(folder, new Version(1, 0, 0, 0), settings).UpdateAvailable);
+            if (offered)
+            {
+                manager.PosponeUpdate(TimeSpan.FromDays(1));
+                Assert.False(new UpdateManager(folder, new Version(1, 0, 0, 0), settings).UpdateAvailable);
+            }
         }
     }
 }

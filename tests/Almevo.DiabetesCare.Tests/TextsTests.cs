@@ -9,15 +9,20 @@ namespace Almevo.DiabetesCare.Tests
         [Fact]
         public void TextsFollowTheChosenLanguage()
         {
-            GlobalizationService.CurrentCultureName = "en-US";
-            Assert.Equal("Settings", this.Loc("TxtSettings"));
+            try
+            {
+                GlobalizationService.CurrentCultureName = "en-US";
+                Assert.Equal("Settings", this.Loc("TxtSettings"));
 
-            GlobalizationService.CurrentCultureName = "pl-PL";
-            Assert.Equal("pl-PL", GlobalizationService.CurrentCultureName);
-            Assert.Equal("Ustawienia", LocalizedTechnicalTextsService.Loc("TxtSettings"));
-            // Kept for the next start.
-            Assert.Equal("pl-PL", new SettingsRepository(Factory).GetKey("Language"));
-            GlobalizationService.CurrentCultureName = "en-US";
+                GlobalizationService.CurrentCultureName = "pl-PL";
+                Assert.Equal("Ustawienia", LocalizedTechnicalTextsService.Loc("TxtSettings"));
+                // Kept for the next start.
+                Assert.Equal("pl-PL", new SettingsRepository(Factory).GetKey("Language"));
+            }
+            finally
+            {
+                GlobalizationService.CurrentCultureName = "en-US";
+            }
         }
     }
 }

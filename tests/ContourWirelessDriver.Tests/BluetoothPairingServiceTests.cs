@@ -11,16 +11,21 @@ using Xunit;
 
 namespace ContourWirelessDriver.Tests
 {
-    public class BluetoothPairingServiceTests
+    public class BluetoothPairingServiceTests : IDisposable
     {
         private const string Full = "2A18,2A51,2A34,2A52";
+        private readonly string _file = Path.GetTempFileName();
 
-        private static string Devices(params string[] lines)
+        private string Devices(params string[] lines)
         {
-            var file = Path.GetTempFileName();
-            File.WriteAllLines(file, lines);
-            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES_FILE", file);
-            return file;
+            File.WriteAllLines(_file, lines);
+            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES_FILE", _file);
+            return _file;
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_file);
         }
 
         [Fact]
