@@ -5,7 +5,8 @@
 //   path=...    device path            vendor=1A79   vendor ID in hex
 //   A a C D T S U X V M                values the host reads with R|key| and changes with W|key|data|
 //   record=...  one meter record per line, sent in file order in a download
-// Writes replace the key's line and save the file.
+//   lostack=n   the meter misses the host's first ACK of record n (from 1) and sends that record again
+// Writes replace the key's line and save the file; a key the file lacks is refused (NAK).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,8 @@ namespace HidLibrary
         private readonly Queue<byte[]> _replies = new Queue<byte[]>();
         // Index of the record being sent; -1 outside a download.
         private int _frame = -1;
+        // Index of the record already sent again for "lostack".
+        private int _resent = -1;
         private bool _commandMode;
         // "R" or "W" once sent in command mode, and for a write the key awaiting its data.
         private string _action;
@@ -43,6 +46,7 @@ namespace HidLibrary
         {
             _replies.Clear();
             _frame = -1;
+            _resent = -1;
             _commandMode = false;
             _action = null;
             _key = null;
@@ -91,7 +95,10 @@ namespace HidLibrary
                 case ACK:
                     if (!_commandMode)
                     {
-                        _frame++;
+                        if (_frame >= 0 && _resent != _frame && File.ReadAllLines(_file).Contains("lostack=" + (_frame + 1)))
+                            _resent = _frame;
+                        else
+                            _frame++;
                         SendFrame();
                     }
                     break;
@@ -123,11 +130,14 @@ namespace HidLibrary
             {
                 var lines = File.ReadAllLines(_file);
                 var i = Array.FindIndex(lines, l => l.StartsWith(_key + "=", StringComparison.Ordinal));
-                lines[i] = _key + "=" + text;
-                File.WriteAllLines(_file, lines);
+                if (i >= 0)
+                {
+                    lines[i] = _key + "=" + text;
+                    File.WriteAllLines(_file, lines);
+                }
                 _action = null;
                 _key = null;
-                Reply(ACK);
+                Reply(i >= 0 ? ACK : NAK);
             }
         }
 

@@ -43,12 +43,16 @@ namespace ContourDriver.Tests
             Assert.Equal(plugged, DiscoverOnyxMeter.IsOnyxConnected());
         }
 
-        [Fact]
-        public void ReadAllReturnsEveryRecordPastFrameNumberSeven()
+        // With lostAck 7 the meter sends frame 7 again after the numbers have wrapped to 0.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(7)]
+        public void ReadAllReturnsEveryRecordPastFrameNumberSeven(int lostAck)
         {
             var records = new[] { "H|\\^&||||Onyx^7803H1234567^" + new string('x', 60) }
                 .Concat(Enumerable.Range(1, 8).Select(i => "R|" + i + "|^^^Glucose|" + (90 + i) + "|mg/dL")).ToArray();
             Plug(records: records);
+            File.AppendAllLines(_file, new[] { "lostack=" + lostAck });
             Assert.True(DiscoverOnyxMeter.IsOnyxConnected());
             Assert.Equal(records, _meter.ReadAll().ToArray());
         }
@@ -78,6 +82,8 @@ namespace ContourDriver.Tests
             Plug();
             _meter.SetTimeAndDate(new DateTime(2024, 2, 29, 23, 5, 0));
             Assert.Equal(new DateTime(2024, 2, 29, 23, 5, 0), _meter.ReadDeviceConfig().DateTime);
+            File.WriteAllLines(_file, File.ReadAllLines(_file).Where(l => !l.StartsWith("T=")));
+            Assert.Throws<Exception>(() => _meter.SetTimeAndDate(new DateTime(2025, 1, 1)));
         }
 
         // In mmol/L the meter keeps truncated tenths, so the values read back drift down.
@@ -105,6 +111,7 @@ namespace ContourDriver.Tests
             Assert.True(DiscoverOnyxMeter.IsOnyxConnected());
             if (!done)
                 Assert.Equal(DeviceConfigOptions.MeterSound | DeviceConfigOptions.TimeFormat, _meter.GetSupportConfigOptions());
+            Assert.Equal(option == DeviceConfigOptions.MeterSound || option == DeviceConfigOptions.TimeFormat, _meter.GetSupportConfigOptions().HasFlag(option));
             Assert.Equal(done, _meter.SetDeviceOption(option, state));
             var config = _meter.ReadDeviceConfig();
             Assert.Equal(new[] { light, sound, twentyFourHour }, new[] { config.LightOn, config.SoundOn, config.TwentyFourHourTime });

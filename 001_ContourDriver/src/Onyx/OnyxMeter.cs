@@ -160,9 +160,9 @@ namespace ContourDriver.Onyx
                 if(nextFrame == 8)
                     nextFrame = 0;
 
-                // A valid frame numbered below the expected one was already stored; acknowledge it
-                // so the meter moves on.
-                if ((frame.CheckSumValid && frame.Fn < nextFrame))
+                // A valid frame numbered below the expected one, or the last one stored when the
+                // numbers have wrapped, was already stored; acknowledge it so the meter moves on.
+                if ((frame.CheckSumValid && (frame.Fn < nextFrame || frame.Fn == _lastFrameId)))
                 {
                     _builder.NewFrame();
                     System.Threading.Thread.Sleep(20);
@@ -428,10 +428,14 @@ namespace ContourDriver.Onyx
         {
             EstablishConnection();
             bool inCommandMode = EnterCommandMode();
+            if (!inCommandMode)
+                throw new Exception("Cannot Enter command mode");
             string resultS = ExecuteCommand("W", "D", dateTime.ToString("yyMMdd"));
-            string resultT = ExecuteCommand("W", "T", dateTime.ToString("HHmm"));
+            string resultT = resultS != null ? ExecuteCommand("W", "T", dateTime.ToString("HHmm")) : null;
 
             ExitCommandMode();
+            if (resultT == null)
+                throw new Exception("Date and time not set");
         }
 
         /// <summary>
@@ -444,10 +448,11 @@ namespace ContourDriver.Onyx
 
             if (inCommandMode)
             {
+                string result;
                 switch (units)
                 {
                     case UnitsMode.MgDl:
-                        ExecuteCommand("W", "X", string.Format("{0}{1}{2}{3}", lowNorm.ToString("D3"), preMealLowNorm.ToString("D3"), highNorm.ToString("D3"), preMealHighNorm.ToString("D3")));
+                        result = ExecuteCommand("W", "X", string.Format("{0}{1}{2}{3}", lowNorm.ToString("D3"), preMealLowNorm.ToString("D3"), highNorm.ToString("D3"), preMealHighNorm.ToString("D3")));
                         break;
                     case UnitsMode.MmolL:
 
@@ -459,7 +464,7 @@ namespace ContourDriver.Onyx
                         preMealLowNorm = (int)((decimal)preMealLowNorm * (decimal)0.0555 * 10);
                         preMealHighNorm = (int)((decimal)preMealHighNorm * (decimal)0.0555 * 10);
 
-                        ExecuteCommand("W", "X", string.Format("{0}{1}{2}{3}", lowNorm.ToString("D3"), preMealLowNorm.ToString("D3"), highNorm.ToString("D3"), preMealHighNorm.ToString("D3")));
+                        result = ExecuteCommand("W", "X", string.Format("{0}{1}{2}{3}", lowNorm.ToString("D3"), preMealLowNorm.ToString("D3"), highNorm.ToString("D3"), preMealHighNorm.ToString("D3")));
                         break;
                     default:
                         throw new Exception("Units mode not supported.");
@@ -467,6 +472,8 @@ namespace ContourDriver.Onyx
 
 
                 ExitCommandMode();
+                if (result == null)
+                    throw new Exception("Norms not set");
             }
             else
             {
@@ -624,13 +631,14 @@ namespace ContourDriver.Onyx
                 var inCommandMode = EnterCommandMode();
                 if (inCommandMode)
                 {
+                    string result;
                     switch (option)
                     {
                         case DeviceConfigOptions.Light:
-                            ExecuteCommand("W", "a", newState ? "1" : "0");
+                            result = ExecuteCommand("W", "a", newState ? "1" : "0");
                             break;
                         case DeviceConfigOptions.Markers:
-                            ExecuteCommand("W", "A", newState ? "1" : "0");
+                            result = ExecuteCommand("W", "A", newState ? "1" : "0");
                             break;
                         case DeviceConfigOptions.MeterSound:
                             {
@@ -639,7 +647,7 @@ namespace ContourDriver.Onyx
                                 var settingsBits = Convert.ToString(int.Parse(ReadConfigValue("C", string.Empty)), 2).
                                 PadLeft(3, '0').ToCharArray();
                                 settingsBits[2] = (newState ? '1' : '0');
-                                ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
+                                result = ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
                                 break;
                             }
                         case DeviceConfigOptions.TimeFormat:
@@ -647,14 +655,14 @@ namespace ContourDriver.Onyx
                                 var settingsBits = Convert.ToString(int.Parse(ReadConfigValue("C", string.Empty)), 2).
                                 PadLeft(3, '0').ToCharArray();
                                 settingsBits[1] = (newState ? '1' : '0');
-                                ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
+                                result = ExecuteCommand("W", "C", Convert.ToInt32(new string(settingsBits), 2).ToString());
                                 break;
                             }
                         default:
                             throw new Exception("Option not supported");
                     }
                     ExitCommandMode();
-                    return true;
+                    return result != null;
                 }
                 throw new Exception("Cannot Enter command mode");
             }

@@ -11,7 +11,7 @@ namespace Almevo.DiabetesCare.Commons.DeviceDriver.Bayer.Enums
         Light = 2,
         Markers = 4,
         MeterSound = 8,
-        TimeFormat = 22,
-        DateFormat = 50,
+        TimeFormat = 16,
+        DateFormat = 32,
     }
 }
