@@ -150,7 +150,11 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
             else
             {
                 var bthLeDevice = result.GetResults();
-
+                if (bthLeDevice == null)
+                {
+                    _log.Info("Pairing failed: no device at the address");
+                    return false;
+                }
 
                 var customsPairing = bthLeDevice.DeviceInformation.Pairing.Custom;
                 customsPairing.PairingRequested += CustomPairing_PairingRequested;
@@ -267,6 +271,8 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
                 {
                     GattDeviceService service = await GattDeviceService.FromIdAsync(device.Id);
 
+                    // Closed on every way out, the connection with it.
+                    using (service)
                     if (service != null)
                     {
                         var includedServices = service.GetIncludedServices(service.Uuid);

@@ -31,9 +31,9 @@ namespace Windows.Devices.Bluetooth
         public GattDeviceService GetGattService(Guid serviceUuid) =>
             serviceUuid == GattServiceUuids.Glucose ? new GattDeviceService(BluetoothStack.Meters().First(m => m.Address == DeviceInformation.Address)) : null;
 
+        // Completes with null when no device answers at the address.
         public static IAsyncOperation<BluetoothLEDevice> FromBluetoothAddressAsync(ulong bluetoothAddress) =>
-            new AsyncOperation<BluetoothLEDevice>(() => new BluetoothLEDevice(
-                DeviceInformation.Find(GetDeviceSelector()).FirstOrDefault(d => d.Address == bluetoothAddress)
-                ?? throw new ArgumentException("No Bluetooth LE device at address " + bluetoothAddress.ToString("X12"))));
+            new AsyncOperation<BluetoothLEDevice>(() => DeviceInformation.Find(GetDeviceSelector())
+                .Where(d => d.Address == bluetoothAddress).Select(d => new BluetoothLEDevice(d)).FirstOrDefault());
     }
 }

@@ -13,7 +13,7 @@ using Windows.Storage.Streams;
 
 namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 {
-    public class GattDeviceService
+    public class GattDeviceService : IDisposable
     {
         private readonly Meter _meter;
         private readonly List<GattCharacteristic> _characteristics;
@@ -31,6 +31,9 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
         public IReadOnlyList<GattCharacteristic> GetCharacteristics(Guid characteristicUuid) =>
             _characteristics.Where(c => GattCharacteristic.ConvertShortIdToUuid(c.ShortId) == characteristicUuid).ToList();
+
+        // Closing the service ends its connection: none of its characteristics is reached after.
+        public void Dispose() => _characteristics.Clear();
 
         // The meters' glucose service includes no other service.
         public IReadOnlyList<GattDeviceService> GetIncludedServices(Guid serviceUuid) => new List<GattDeviceService>();

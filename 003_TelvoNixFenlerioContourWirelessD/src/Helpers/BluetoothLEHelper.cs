@@ -11,7 +11,7 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Helpers
             var result = BluetoothLEDevice.FromBluetoothAddressAsync(bluetoothAddress);
             while (result.Status == AsyncStatus.Started)
                 System.Threading.Thread.Sleep(1);
-            return result.Status == AsyncStatus.Completed ? result.GetResults().DeviceInformation : null;
+            return result.Status == AsyncStatus.Completed ? result.GetResults()?.DeviceInformation : null;
         }
     }
 }
