@@ -363,17 +363,20 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             }
         }
 
+        private DateTime? _calendarFrom;
+        private DateTime? _calendarTo;
+
         public DateTime? CalendarFrom
         {
-            // Read from the repository on every get.
-            get { return _readingsRepository.GetMinReadingDateByPatient(Guid.Empty); }
-            set { }
+            // Read from the repository until SetDatesRange sets the bounds.
+            get { return _calendarFrom ?? _readingsRepository.GetMinReadingDateByPatient(Guid.Empty); }
+            set { _calendarFrom = value; }
         }
 
         public DateTime? CalendarTo
         {
-            get { return _readingsRepository.GetMaxReadingDateByPatient(Guid.Empty); }
-            set { }
+            get { return _calendarTo ?? _readingsRepository.GetMaxReadingDateByPatient(Guid.Empty); }
+            set { _calendarTo = value; }
         }
 
         public ICommand ShowFullRange

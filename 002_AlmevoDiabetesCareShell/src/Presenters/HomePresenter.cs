@@ -291,10 +291,23 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             // the dialog leaves the patient.
             if (new ConfirmPatientDelete().ShowDialog() == true)
             {
+                // With database sharing the patient is deleted only under its lock, so a patient
+                // open on another station is kept.
+                var sharing = ApplicationContext.DatabaseSharingConfig.IsSharing;
+                if (sharing && !_locksManagementService.AccuireLock(ApplicationContext.DatabaseSharingConfig.StationUid, param.Id, LockObjectType.Patient))
+                {
+                    MessageBox.Show(LocalizedTechnicalTextsService.Loc(this, "TxtPatientOpened"),
+                        LocalizedTechnicalTextsService.Loc(this, "TxtPatientBlocked"),
+                        MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    LoadPatients();
+                    return;
+                }
                 // The patient's norms are deleted before the patient record. The list is then
                 // reloaded so the row disappears.
                 ObjectFactory.GetInstance<Commons.INormRepository>().DeleteNorm(param.Id);
                 ObjectFactory.GetInstance<Commons.IPatientRepository>().Delete(param.Id);
+                if (sharing)
+                    _locksManagementService.ReleaseLock(ApplicationContext.DatabaseSharingConfig.StationUid, LockObjectType.Patient);
                 LoadPatients();
             }
         }
@@ -355,8 +368,25 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             // RunInThread passes the id as an object. It must be a boxed Guid, or this cast
             // throws.
             var patientId = (Guid)patientIdObj;
-            var readingsRepository = new NetworkReadingsRepository(patientId,
+            NetworkReadingsRepository readingsRepository;
+            try
+            {
+                readingsRepository = new NetworkReadingsRepository(patientId,
                                                     ObjectFactory.GetInstance<INHibernateFactory>());
+            }
+            catch (Exception e)
+            {
+                // The shared database failed: the list is enabled again and the error screen
+                // shown, whose restart or close gives the patient's lock back.
+                ApplicationContext.UIDispatcher.Invoke((Action)(() =>
+                {
+                    View.Body.IsEnabled = true;
+                    SetStatus("patients", "");
+                    EnableToolbar();
+                    ApplicationContext.Open(new NetworkDatabaseErrorPresenter(ApplicationContext, e.Message));
+                }));
+                return;
+            }
             FinishLoadingPatientViewAsync(readingsRepository, patientId);
         }
 

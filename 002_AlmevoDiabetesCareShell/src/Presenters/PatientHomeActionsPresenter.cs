@@ -238,7 +238,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                                        OverwritePrompt = true,
                                                        DefaultExt = ".csv",
                                                        Filter = LocalizedTechnicalTextsService.Loc(this, "TxtPdfFile"),
-                                                       InitialDirectory = Convert.ToString(Environment.SpecialFolder.Personal),
+                                                       InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal),
                                                        FilterIndex = 1
                                                    };
                 

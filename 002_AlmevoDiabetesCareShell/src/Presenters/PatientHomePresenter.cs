@@ -109,7 +109,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                             OnPropertyChanged(p => p.ShowFullRange);
                         };
 
-                    _actions.ReadingsUpdated += (sender, e) => _readings.Refresh();
+                    _actions.ReadingsUpdated += (sender, e) => { _readings.Refresh(); SetCalendarDates(); };
 
                     ReadingsContent = _readings.View.Body;
                     RightHomeActions = _actions.View.Body;
@@ -794,7 +794,11 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                 ApplicationContext.UIDispatcher.Invoke((Action)(() =>
                     {
                         if (withReadings)
+                        {
                             _readings.Refresh();
+                            // The first and last reading dates the ranges start from move too.
+                            SetCalendarDates();
+                        }
                         else
                             _readings.RefreshWithoutReadings();
 

@@ -84,13 +84,13 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                 }
 
                 // A visit is kept only when every word of the filter occurs in its long date or
-                // its short date, so "3 May" needs both words to match. Dashes count as spaces,
-                // which lets a typed date like 3-5-2024 match word by word.
+                // its short date, in any case, so "3 may" needs both words to match. Dashes count
+                // as spaces, which lets a typed date like 3-5-2024 match word by word.
                 return _patientVisits.
                 Where(v =>
                       string.IsNullOrEmpty(_visitsTextFilter) ||
-                      _visitsTextFilter.Replace('-', ' ').Split(' ').All(w =>
-                                                                         v.Timestamp.ToString("dddd, d MMMM yyyy").
+                      _visitsTextFilter.ToLower().Replace('-', ' ').Split(' ').All(w =>
+                                                                         v.Timestamp.ToString("dddd, d MMMM yyyy").ToLower().
                                                                              Contains(w) ||
                                                                          v.Timestamp.ToShortDateString().Contains(w)))
                                                                          .OrderByDescending(v => v.Timestamp)

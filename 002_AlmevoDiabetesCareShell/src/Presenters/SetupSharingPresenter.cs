@@ -66,7 +66,9 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                             result = _databaseSharingService.ShareDatabase();
                         }
                         );
-                    databaseSharingConfigurationInProgress.ShowDialog();
+                    // A sharing that threw is shown as an unknown failure.
+                    if (databaseSharingConfigurationInProgress.ShowDialog() != true)
+                        result = new SharingDatabaseResult { OperationResult = JoiningDatabaseResult.FailedForUnknownReasonToConnect };
                     if(result.OperationResult == JoiningDatabaseResult.OKfinished)
                     {
                         _applicationContext.DatabaseSharingConfig.IsSharing = true;
@@ -156,9 +158,9 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                             }
                             catch (SocketException e)
                             {
-                                // Only this exact message text maps to not found; any other socket
-                                // error keeps the default result.
-                                if (e.Message.Equals("No such host is known"))
+                                // Only the host-not-found error code maps to not found; any other
+                                // socket error keeps the default result.
+                                if (e.SocketErrorCode == SocketError.HostNotFound)
                                 {
                                     result = JoiningDatabaseResult.RemoteComputerNotFound;
                                 }

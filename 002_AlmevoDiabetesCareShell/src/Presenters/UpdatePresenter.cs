@@ -69,7 +69,11 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             {
                 if (view.Dispatcher.CheckAccess())
                 {
-                    if (UpdateManager.Instance.UpdateAvailable)
+                    // EndInvoke throws what ApplyUpdated threw; such an update counts as failed.
+                    var applied = true;
+                    try { ((Action)((System.Runtime.Remoting.Messaging.AsyncResult)result).AsyncDelegate).EndInvoke(result); }
+                    catch (Exception) { applied = false; }
+                    if (applied && UpdateManager.Instance.UpdateAvailable)
                     {
                         // UpdateAction is hooked to Exit, so it runs only while the application is
                         // shutting down.

@@ -20,6 +20,7 @@ namespace Almevo.DiabetesCare.Shell.Views {
 		/// must treat this value as empty.
 		/// </summary>
 		private readonly string PATIENTSEARCH_WATERMARK = LocalizedTechnicalTextsService.Loc("TxtSearchProfile");
+		private Window _parentWindow;
 
 		public HomeView() {
 			InitializeComponent();
@@ -32,9 +33,14 @@ namespace Almevo.DiabetesCare.Shell.Views {
 			// window is not known in the constructor.
 			this.Loaded += (a, c) => {
 				//register to the shell to hot keys
-				Window parentWindow = Window.GetWindow(this);
+				Window parentWindow = _parentWindow = Window.GetWindow(this);
 				parentWindow.KeyDown += new KeyEventHandler(this.HomeView_KeyDown);
 				this.ShowWaterMark();
+			};
+			// The hot key is let go when the view leaves the window, so it is hooked once each time
+			// the view is shown.
+			this.Unloaded += (a, c) => {
+				if (_parentWindow != null) _parentWindow.KeyDown -= this.HomeView_KeyDown;
 			};
 		}
 
@@ -57,7 +63,8 @@ namespace Almevo.DiabetesCare.Shell.Views {
 			if (this.listBox1.IsFocused) return;
 			// Stops arrow keys from stealing focus back to the first item while the user is
 			// already moving within the list.
-			if (this.listBox1.SelectedIndex != -1 && ((ListBoxItem)this.listBox1.ItemContainerGenerator.ContainerFromIndex(this.listBox1.SelectedIndex)).IsFocused) return;
+			// A selected item scrolled out of the virtualized list has no container.
+			if (this.listBox1.SelectedIndex != -1 && (this.listBox1.ItemContainerGenerator.ContainerFromIndex(this.listBox1.SelectedIndex) as ListBoxItem)?.IsFocused == true) return;
 			ListBoxItem itemContainerFromIndex = this.listBox1.ItemContainerGenerator.ContainerFromIndex(0) as ListBoxItem;
 			if (itemContainerFromIndex != null) {
 				// Only Up or Down moves focus into the list; if no item container has been

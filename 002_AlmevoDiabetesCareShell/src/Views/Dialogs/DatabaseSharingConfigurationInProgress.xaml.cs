@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
+using System.Runtime.Remoting.Messaging;
 
 
 namespace Almevo.DiabetesCare.Shell.Views.Dialogs {
@@ -34,7 +35,13 @@ namespace Almevo.DiabetesCare.Shell.Views.Dialogs {
             // must run on the UI thread.
             if (Dispatcher.CheckAccess()) {
                 _finished = true;
-                Close();
+                // EndInvoke throws what the operation threw; ShowDialog then answers false.
+                try {
+                    ((Action)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
+                    DialogResult = true;
+                } catch (Exception) {
+                    DialogResult = false;
+                }
             } else {
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new AsyncCallback(OperationExecuted), result);
             }
