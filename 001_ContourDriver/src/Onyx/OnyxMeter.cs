@@ -128,9 +128,7 @@ namespace ContourDriver.Onyx
         /// </summary>
         private bool ProcessDownloadDataReport(byte[] report)
         {
-            var data = report;
-
-            var reportAsObj = ConvertReportToObjectRaw(data);
+            var reportAsObj = ConvertReportToObjectRaw(report);
             try
             {
                 _builder.ProcessDataReport(reportAsObj);
@@ -181,7 +179,7 @@ namespace ContourDriver.Onyx
                     else
                     {
                         // The end frame is stored before CAN is sent; no reply is awaited.
-                        var abc = TransmitByte(CAN, false);
+                        TransmitByte(CAN, false);
                         return true;
                     }
                 }
@@ -330,8 +328,8 @@ namespace ContourDriver.Onyx
                 try
                 {
                     Stopwatch sw = Stopwatch.StartNew();
-                    string mm = ReadConfigValue("A", string.Empty);
-                    string action = ReadConfigValue("a", string.Empty);
+                    string mode = ReadConfigValue("A", string.Empty);
+                    string light = ReadConfigValue("a", string.Empty);
                     // Option bits as a binary string padded to three digits: index 1 is the
                     // 24-hour flag and index 2 the sound flag. For "5" the string is "101": sound
                     // on, 12-hour time.
@@ -352,7 +350,7 @@ namespace ContourDriver.Onyx
                                                             System.Globalization.CultureInfo.InvariantCulture);
 
                     var config = new DeviceConfig();
-                    config.LightOn = action.Equals("1");
+                    config.LightOn = light.Equals("1");
                     config.SoundOn = prefs.Substring(2, 1).Equals("1");
                     config.TwentyFourHourTime = (prefs.Substring(1, 1)).Equals("1");
                     config.UsbDevicePath = _currentDevice.DevicePath;
@@ -376,7 +374,7 @@ namespace ContourDriver.Onyx
                     config.Serial = serial;
                     config.DateTime = dateTime;
                     config.ResultsCount = int.Parse(resultsCount);
-                    config.Mode = mm.Equals("0") ? ContourDriver.Enums.DeviceMode.OperatingMode : ContourDriver.Enums.DeviceMode.DiagnosticsMode;
+                    config.Mode = mode.Equals("0") ? ContourDriver.Enums.DeviceMode.OperatingMode : ContourDriver.Enums.DeviceMode.DiagnosticsMode;
                     config.UnitsMode = unitsMode.Equals("0") ? UnitsMode.MgDl : UnitsMode.MmolL;
                     if (normsValues != null)
                     {
@@ -400,15 +398,15 @@ namespace ContourDriver.Onyx
                         {
                             // In mmol/L mode the meter stores tenths. Dividing by 10 and by 0.0555
                             // gives mg/dL, truncated: "056" is 5.6 / 0.0555 = 100.9, so 100.
-                            config.NormMinLimit = (int)((decimal)int.Parse(limits.Substring(0, 2)) / 10 / (decimal)0.0555);
-                            config.NormMaxLimit = (int)((decimal)int.Parse(limits.Substring(2, 3)) / 10 / (decimal)0.0555);
+                            config.NormMinLimit = (int)((decimal)int.Parse(limits.Substring(0, 2)) / 10 / 0.0555m);
+                            config.NormMaxLimit = (int)((decimal)int.Parse(limits.Substring(2, 3)) / 10 / 0.0555m);
 
-                            config.LowNorm = (int)((decimal)int.Parse(normsValues.Substring(0, 3)) / 10 / (decimal)0.0555);
-                            config.PostMealLowNorm = (int)((decimal)int.Parse(normsValues.Substring(0, 3)) / 10 / (decimal)0.0555);
-                            config.PreMealLowNorm = (int)((decimal)int.Parse(normsValues.Substring(3, 3)) / 10 / (decimal)0.0555);
-                            config.PostMealHighNorm = (int)((decimal)int.Parse(normsValues.Substring(6, 3)) / 10 / (decimal)0.0555);
-                            config.HighNorm = (int)((decimal)int.Parse(normsValues.Substring(6, 3)) / 10 / (decimal)0.0555);
-                            config.PreMealHighNorm = (int)((decimal)int.Parse(normsValues.Substring(9, 3)) / 10 / (decimal)0.0555);
+                            config.LowNorm = (int)((decimal)int.Parse(normsValues.Substring(0, 3)) / 10 / 0.0555m);
+                            config.PostMealLowNorm = (int)((decimal)int.Parse(normsValues.Substring(0, 3)) / 10 / 0.0555m);
+                            config.PreMealLowNorm = (int)((decimal)int.Parse(normsValues.Substring(3, 3)) / 10 / 0.0555m);
+                            config.PostMealHighNorm = (int)((decimal)int.Parse(normsValues.Substring(6, 3)) / 10 / 0.0555m);
+                            config.HighNorm = (int)((decimal)int.Parse(normsValues.Substring(6, 3)) / 10 / 0.0555m);
+                            config.PreMealHighNorm = (int)((decimal)int.Parse(normsValues.Substring(9, 3)) / 10 / 0.0555m);
                         }
                     }
 
@@ -430,8 +428,8 @@ namespace ContourDriver.Onyx
             bool inCommandMode = EnterCommandMode();
             if (!inCommandMode)
                 throw new Exception("Cannot Enter command mode");
-            string resultS = ExecuteCommand("W", "D", dateTime.ToString("yyMMdd"));
-            string resultT = resultS != null ? ExecuteCommand("W", "T", dateTime.ToString("HHmm")) : null;
+            string resultD = ExecuteCommand("W", "D", dateTime.ToString("yyMMdd"));
+            string resultT = resultD != null ? ExecuteCommand("W", "T", dateTime.ToString("HHmm")) : null;
 
             ExitCommandMode();
             if (resultT == null)
@@ -459,10 +457,10 @@ namespace ContourDriver.Onyx
                         // Converts to tenths of mmol/L with truncation: 100 mg/dL gives 55.5,
                         // written as "055". Read back, this becomes 99, so values can drift on a
                         // round trip.
-                        lowNorm = (int)((decimal) lowNorm*(decimal) 0.0555*10);
-                        highNorm = (int)((decimal)highNorm * (decimal)0.0555 * 10);
-                        preMealLowNorm = (int)((decimal)preMealLowNorm * (decimal)0.0555 * 10);
-                        preMealHighNorm = (int)((decimal)preMealHighNorm * (decimal)0.0555 * 10);
+                        lowNorm = (int)(lowNorm * 0.0555m * 10);
+                        highNorm = (int)(highNorm * 0.0555m * 10);
+                        preMealLowNorm = (int)(preMealLowNorm * 0.0555m * 10);
+                        preMealHighNorm = (int)(preMealHighNorm * 0.0555m * 10);
 
                         result = ExecuteCommand("W", "X", string.Format("{0}{1}{2}{3}", lowNorm.ToString("D3"), preMealLowNorm.ToString("D3"), highNorm.ToString("D3"), preMealHighNorm.ToString("D3")));
                         break;
@@ -510,14 +508,14 @@ namespace ContourDriver.Onyx
                 {
                     OnyxBayerMeterReport report = ConvertReportToObjectRaw(commandCodeResponse);
 
-                    OnyxCommandResponseFrameBuilder builer =
+                    OnyxCommandResponseFrameBuilder builder =
                         new OnyxCommandResponseFrameBuilder();
 
-                    builer.NewFrame();
+                    builder.NewFrame();
 
-                    builer.ProcessDataReport(report);
+                    builder.ProcessDataReport(report);
 
-                    OnyxCommandResponseFrame frame = builer.GetFrame();
+                    OnyxCommandResponseFrame frame = builder.GetFrame();
 
                     resultS = frame.DataText;
          
@@ -580,9 +578,7 @@ namespace ContourDriver.Onyx
 
             // Checks the whole payload so that length + sum of bytes + this byte is 0 mod 256. For
             // "R|" (0x52 + 0x7C = 0xCE, length 2), 0x100 - 2 - 0xCE gives 0x30.
-            int dbyte = (int)((byte)(0x100 - dataToTransmit.Length - dataToTransmit.Sum(b => b)));
-
-            dataToSend[1] = (byte)dbyte;
+            dataToSend[1] = (byte)(0x100 - dataToTransmit.Length - dataToTransmit.Sum(b => b));
             dataToSend[4] = (byte)dataToTransmit.Length;
 
             Array.Copy(dataToTransmit, 0, dataToSend, 5, dataToTransmit.Length);

@@ -9,22 +9,22 @@ namespace ContourDriver.Onyx.Frames
     /// </summary>
     public class OnyxCommandResponseFrameBuilder : IOnyxFrameBuilder<OnyxCommandResponseFrame>
     {
-        public OnyxCommandResponseFrame _currentFrame { get; set; }
-        public OnyxFrameStates _currentState { get; set; }
+        public OnyxCommandResponseFrame CurrentFrame { get; set; }
+        public OnyxFrameStates CurrentState { get; set; }
         public void NewFrame()
         {
-            _currentState = OnyxFrameStates.DATA;
-            _currentFrame = new OnyxCommandResponseFrame();
+            CurrentState = OnyxFrameStates.DATA;
+            CurrentFrame = new OnyxCommandResponseFrame();
         }
 
         public OnyxCommandResponseFrame GetFrame()
         {
-            return _currentFrame;
+            return CurrentFrame;
         }
 
         public OnyxFrameStates GetCurrentState()
         {
-            return _currentState;
+            return CurrentState;
         }
 
         /// <summary>
@@ -36,38 +36,38 @@ namespace ContourDriver.Onyx.Frames
             var data = reportObj.Data;
             for (int i = 0; i < data.Length; i++)
             {
-                if (_currentState == OnyxFrameStates.DATA)
+                if (CurrentState == OnyxFrameStates.DATA)
                 {
                     // CR ends the data. The data text is copied into FrameText here, so FrameText
                     // holds the data only once the CR arrives.
                     if (data[i] == '\r')
                     {
-                        _currentFrame.FrameText += _currentFrame.DataText;
-                        _currentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
-                        _currentState = OnyxFrameStates.LF;
+                        CurrentFrame.FrameText += CurrentFrame.DataText;
+                        CurrentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
+                        CurrentState = OnyxFrameStates.LF;
                         continue;
                     }
 
-                    _currentFrame.Data.Add(data[i]);
-                    _currentFrame.DataText += Encoding.ASCII.GetString(new[] { data[i] });
+                    CurrentFrame.Data.Add(data[i]);
+                    CurrentFrame.DataText += Encoding.ASCII.GetString(new[] { data[i] });
                     continue;
                 }
 
 
                 // After CR, only LF is accepted; any other byte throws.
-                if (_currentState == OnyxFrameStates.LF)
+                if (CurrentState == OnyxFrameStates.LF)
                 {
                     if (data[i] != '\n')
                     { 
                         throw new Exception("LF was expected");
                     }
 
-                    _currentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
-                    _currentState = OnyxFrameStates.CR;
+                    CurrentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
+                    CurrentState = OnyxFrameStates.CR;
                     continue;
                 }
 
-                if (_currentState == OnyxFrameStates.CR )
+                if (CurrentState == OnyxFrameStates.CR )
                 { 
                     // The reply must end with ACK (byte 6); anything else throws.
                     if (data[i] != 6)
@@ -75,8 +75,8 @@ namespace ContourDriver.Onyx.Frames
                         throw new Exception("ACK was expected");
                     }
 
-                    _currentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
-                    _currentState = OnyxFrameStates.DONE;
+                    CurrentFrame.FrameText += ASCIIChar.GetAsciiRepresentation(data[i]);
+                    CurrentState = OnyxFrameStates.DONE;
                     continue;
                 }
 
