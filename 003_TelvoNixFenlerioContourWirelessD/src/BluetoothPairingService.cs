@@ -67,11 +67,11 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
         {
             // Throws KeyNotFoundException when no handle was stored for this name.
             var di = _customPairingHandles[name];
-            var customsPairing = di.Pairing.Custom;
-            customsPairing.PairingRequested += CustomPairing_PairingRequested;
+            var customPairing = di.Pairing.Custom;
+            customPairing.PairingRequested += CustomPairing_PairingRequested;
             // Pairing starts without awaiting the operation; success is judged only by polling
             // IsPaired below, never by the PairAsync result.
-            var pairing = customsPairing.PairAsync(DevicePairingKinds.ConfirmOnly | DevicePairingKinds.DisplayPin | DevicePairingKinds.ProvidePin, DevicePairingProtectionLevel.None);
+            var pairing = customPairing.PairAsync(DevicePairingKinds.ConfirmOnly | DevicePairingKinds.DisplayPin | DevicePairingKinds.ProvidePin, DevicePairingProtectionLevel.None);
             var count = 0;
             // Polls once per second for up to 30 seconds, blocking the calling thread; returns
             // false if the meter has not reported paired by then.
@@ -156,12 +156,12 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
                     return false;
                 }
 
-                var customsPairing = bthLeDevice.DeviceInformation.Pairing.Custom;
-                customsPairing.PairingRequested += CustomPairing_PairingRequested;
+                var customPairing = bthLeDevice.DeviceInformation.Pairing.Custom;
+                customPairing.PairingRequested += CustomPairing_PairingRequested;
 
 
                 // Requests encryption here, unlike PairDevice, which asks for no protection.
-                var pairing = customsPairing.PairAsync(DevicePairingKinds.ConfirmOnly | DevicePairingKinds.DisplayPin | DevicePairingKinds.ProvidePin, DevicePairingProtectionLevel.Encryption);
+                var pairing = customPairing.PairAsync(DevicePairingKinds.ConfirmOnly | DevicePairingKinds.DisplayPin | DevicePairingKinds.ProvidePin, DevicePairingProtectionLevel.Encryption);
 
                 // Blocks in 100 ms steps while pairing is in progress; any other status, including
                 // Canceled, ends the wait.
@@ -227,18 +227,18 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
-            };
+            }
 
             // Reached only when the filtered search found entries but none had the
             // characteristics.
-            var dd = await DeviceInformation.FindAllAsync();
-            if (dd.Count == 0)
+            var allDevices = await DeviceInformation.FindAllAsync();
+            if (allDevices.Count == 0)
                 return false;
 
-            foreach (var s in dd)
+            foreach (var s in allDevices)
             {
                 // Exact, case-sensitive name match.
                 if (!s.Name.Equals(deviceName))
@@ -279,24 +279,18 @@ namespace TelvoNix.Fenlerio.ContourWirelessDriver.Services
 
                         // Indexing [0] throws when a characteristic is absent; the catch below
                         // turns that into false, so the null checks never see a missing one.
-                        var glucoseIdentifier = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A18))[0];
-                        var reportProtocol = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A51))[0];
-                        var measurementIdentifier = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A34))[0];
-                        var discreteCharacteristic = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A52))[0];
-                        if (glucoseIdentifier != null && reportProtocol != null && measurementIdentifier != null && discreteCharacteristic != null)
+                        var glucoseMeasurement = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A18))[0];
+                        var glucoseFeature = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A51))[0];
+                        var glucoseMeasurementContext = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A34))[0];
+                        var recordAccessControlPoint = service.GetCharacteristics(GattCharacteristic.ConvertShortIdToUuid(0x2A52))[0];
+                        if (glucoseMeasurement != null && glucoseFeature != null && glucoseMeasurementContext != null && recordAccessControlPoint != null)
                         {
                             _log.Info("Device is discoverable");
                             return true;
                         }
-                        service = null;
-                        includedServices = null;
-                        glucoseIdentifier = null;
-                        reportProtocol = null;
-                        measurementIdentifier = null;
-                        discreteCharacteristic = null;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return false;
                 }
