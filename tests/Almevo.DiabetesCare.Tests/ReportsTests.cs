@@ -71,7 +71,7 @@ namespace Almevo.DiabetesCare.Tests
                 var legend = LocalizedTechnicalTextsService.Loc("TxtWithinNorm").Replace(" ", "") + "50";
                 Assert.Equal(chartTitle != null, text.Replace(" ", "").Contains(legend));
                 Assert.Equal(chartTitle != null, chartTitle != null && text.Contains(LocalizedTechnicalTextsService.Loc(chartTitle)));
-                Assert.Equal(type == ReportType.Pie, pdf.GetPages().Any(p => p.ExperimentalAccess.Paths
+                Assert.Equal(type == ReportType.Pie, pdf.GetPages().Any(p => p.Paths
                     .Any(path => path.Any(subpath => subpath.Commands.OfType<UglyToad.PdfPig.Core.PdfSubpath.BezierCurve>().Any()))));
             }
         }
