@@ -450,13 +450,11 @@ namespace Almevo.DiabetesCare.Shell.Presenters
 
             if (lastDays != null)
             {
-                var d = CalendarTo.Value;
-                DateFrom = d.AddDays(lastDays.Value*-1);
+                DateFrom = CalendarTo.Value.AddDays(lastDays.Value*-1);
             }
             else if (lastMonths != null)
             {
-                var d = CalendarTo.Value;
-                DateFrom = d.AddMonths(lastMonths.Value*-1);
+                DateFrom = CalendarTo.Value.AddMonths(lastMonths.Value*-1);
             }
             else DateFrom = CalendarFrom;
 

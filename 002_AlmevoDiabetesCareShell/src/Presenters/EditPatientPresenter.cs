@@ -7,10 +7,10 @@ namespace Almevo.DiabetesCare.Shell.Presenters
 {
     class EditPatientPresenter : AbstractEditPatientPresenter
     {
-        public EditPatientPresenter(IApplicationContext applicationContext, Guid patient) : base(applicationContext)
+        public EditPatientPresenter(IApplicationContext applicationContext, Guid patientId) : base(applicationContext)
         {
-            _patientId = patient;
-            Patient = ObjectFactory.GetInstance<IPatientRepository>().Get(patient);
+            _patientId = patientId;
+            Patient = ObjectFactory.GetInstance<IPatientRepository>().Get(patientId);
 
             // Birth date is split into day, month and year fields for separate editing; all three
             // come from the stored record.

@@ -188,7 +188,6 @@ namespace Almevo.DiabetesCare.Shell.Presenters {
                     DisableButton(_backButtonLabel);
                     View.Body.IsEnabled = false;
                     LanguageLoadingVisibility = Visibility.Visible;
-                    Thread mainThread = Thread.CurrentThread;
 
                     ServiceBroker.RunInThread("ChangeLanguage", true,
                                               delegate {

@@ -226,7 +226,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
 
         /// <summary>
         /// This auto-property raises no change notification. Every assignment must be followed by
-        /// an explicit OnPropertyChanged, as at 131.
+        /// an explicit OnPropertyChanged.
         /// </summary>
         public bool NotificationVisibility
         {

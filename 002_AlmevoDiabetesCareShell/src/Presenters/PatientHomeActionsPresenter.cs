@@ -204,7 +204,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                 
                                                    // Only a default; every path that reaches the
                                                    // generator sets it in the switch.
-                                                   var rapType = ReportType.Economic;
+                                                   var reportType = ReportType.Economic;
 
                     if (type == "custom")
                                                            {
@@ -215,13 +215,13 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                     switch (type)
                                                    {
                                                        case "column":
-                                                           rapType = ReportType.Column;
+                                                           reportType = ReportType.Column;
                                                            break;
                                                        case "economic":
-                                                           rapType = ReportType.Economic;
+                                                           reportType = ReportType.Economic;
                                                            break;
                                                        case "pie":
-                                                           rapType = ReportType.Pie;
+                                                           reportType = ReportType.Pie;
                                                            break;
                                                        default:
                                                                ApplicationContext.Open<CustomReportPresenter>(new CustomReportPresenter(ApplicationContext, _patient, _readings, PrintMode.Save));
@@ -250,7 +250,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                                        // currently shown in the readings presenter and the
                                                        // chart tab selected now, so GetMainChartType can
                                                        // throw if the tab is unrecognised.
-                                                       generator.GenerateReportPdf(ReportDtoAssembler.Translate(_readings.RawReadings, _readings.Intervals, _patient, _readings.Norms, _readings.FromDate, _readings.ToDate, GetMainChartType()), rapType, sfd.FileName);
+                                                       generator.GenerateReportPdf(ReportDtoAssembler.Translate(_readings.RawReadings, _readings.Intervals, _patient, _readings.Norms, _readings.FromDate, _readings.ToDate, GetMainChartType()), reportType, sfd.FileName);
 
                                                        MessageBox.Show(System.Windows.Application.Current.MainWindow,
                                                                        LocalizedTechnicalTextsService.Loc(this, "TxtPdfFileSaved"), "GlucoContro",
@@ -272,7 +272,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                                    // templates print without a file prompt.
                                                    var type = settingsRepository.GetKey("PrintTemplate", "custom");
 
-                                                   var rapType = ReportType.Economic;
+                                                   var reportType = ReportType.Economic;
                                                    if (type == "custom")
                                                    {
                                                        ApplicationContext.Open<CustomReportPresenter>(new CustomReportPresenter( ApplicationContext, _patient, _readings, PrintMode.Print));
@@ -282,13 +282,13 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                                    switch (type)
                                                    {
                                                        case "column":
-                                                           rapType = ReportType.Column;
+                                                           reportType = ReportType.Column;
                                                            break;
                                                        case "economic":
-                                                           rapType = ReportType.Economic;
+                                                           reportType = ReportType.Economic;
                                                            break;
                                                        case "pie":
-                                                           rapType = ReportType.Pie;
+                                                           reportType = ReportType.Pie;
                                                            break;
                                                        default:
                                                            ApplicationContext.Open<CustomReportPresenter>(new CustomReportPresenter( ApplicationContext, _patient, _readings, PrintMode.Print));
@@ -296,7 +296,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                     }
                     
                                                    var generator = ObjectFactory.GetInstance<IReportGenerator>();
-                                                   generator.GenerateReport(ReportDtoAssembler.Translate(_readings.RawReadings, _readings.Intervals, _patient, _readings.Norms, _readings.FromDate, _readings.ToDate, GetMainChartType()), rapType);
+                                                   generator.GenerateReport(ReportDtoAssembler.Translate(_readings.RawReadings, _readings.Intervals, _patient, _readings.Norms, _readings.FromDate, _readings.ToDate, GetMainChartType()), reportType);
                                                });
             }
         }

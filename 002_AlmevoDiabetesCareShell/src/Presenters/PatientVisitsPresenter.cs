@@ -94,7 +94,6 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                                                                              Contains(w) ||
                                                                          v.Timestamp.ToShortDateString().Contains(w)))
                                                                          .OrderByDescending(v => v.Timestamp)
-                .Select(v => v)
                 .ToList();
             }
         }

@@ -136,7 +136,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
                             {
                                 // An address literal skips the DNS lookup and is passed straight
                                 // to the join.
-                                if(IsAppAddress(computerName))
+                                if(IsIpAddress(computerName))
                                 {
                                     result = _databaseSharingService.JoinDatabase(password, computerName);
                                 }
@@ -368,7 +368,7 @@ namespace Almevo.DiabetesCare.Shell.Presenters
             get { return !_applicationContext.DatabaseSharingConfig.IsSharing; }
         }
 
-        private bool IsAppAddress(string host)
+        private bool IsIpAddress(string host)
         {
             IPAddress address;
 

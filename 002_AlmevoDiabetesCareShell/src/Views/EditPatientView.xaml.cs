@@ -96,7 +96,7 @@ namespace Almevo.DiabetesCare.Shell.Views
             comboDay.SelectionChanged += (s, e) => CombosToDate();
             comboYear.SelectionChanged += (s, e) => CombosToDate();
             comboMonth.SelectionChanged += (s, e) => CombosToDate();
-            DataContextChanged += (a, c) =>
+            DataContextChanged += (sender, e) =>
             {
                 if (DataContext == null) return;
                 if (((AbstractEditPatientPresenter)DataContext).Patient == null)  return;

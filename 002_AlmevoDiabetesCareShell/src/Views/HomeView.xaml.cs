@@ -31,15 +31,15 @@ namespace Almevo.DiabetesCare.Shell.Views {
 
 			// Hot keys hook the parent window, which only exists once the control is loaded; the
 			// window is not known in the constructor.
-			this.Loaded += (a, c) => {
+			this.Loaded += (sender, e) => {
 				//register to the shell to hot keys
-				Window parentWindow = _parentWindow = Window.GetWindow(this);
-				parentWindow.KeyDown += new KeyEventHandler(this.HomeView_KeyDown);
+				_parentWindow = Window.GetWindow(this);
+				_parentWindow.KeyDown += new KeyEventHandler(this.HomeView_KeyDown);
 				this.ShowWaterMark();
 			};
 			// The hot key is let go when the view leaves the window, so it is hooked once each time
 			// the view is shown.
-			this.Unloaded += (a, c) => {
+			this.Unloaded += (sender, e) => {
 				if (_parentWindow != null) _parentWindow.KeyDown -= this.HomeView_KeyDown;
 			};
 		}

@@ -21,12 +21,12 @@ namespace Almevo.DiabetesCare.Shell.Views
         }
 
         // form opener sets the current selected values in the listnox
-        public VisitsFilterWindow(IList<Guid> _selectedVisitsFiltering) 
+        public VisitsFilterWindow(IList<Guid> selectedVisitsFiltering) 
         {
             InitializeComponent();
             // Only a List<Guid> is kept as the starting selection; any other IList (such as an
             // array) starts with nothing ticked.
-            _IdChecked = _selectedVisitsFiltering as List<Guid> ?? new List<Guid>();
+            _IdChecked = selectedVisitsFiltering as List<Guid> ?? new List<Guid>();
             // The item checkboxes exist only once the visual tree is built, so the ticks are
             // applied on Loaded rather than here.
             Loaded += VisitsFilterWindow_Loaded;

@@ -10,7 +10,7 @@ namespace Almevo.DiabetesCare.Shell.Views.Dialogs {
 			InitializeComponent();
 			// Any way of closing, including the title bar, reports true to the caller of
 			// ShowDialog.
-			this.Closing += (a, c) => {
+			this.Closing += (sender, e) => {
 				this.DialogResult = true;
 			};
 		}
