@@ -144,8 +144,8 @@ namespace ContourDriver.Onyx
                 }
                 Console.WriteLine(e.ToString());
                 _builder.NewFrame();
-                var d = TransmitByte(NAK);
-                return ProcessDownloadDataReport(d);
+                var bytes = TransmitByte(NAK);
+                return ProcessDownloadDataReport(bytes);
             }
 
             if(_builder.GetCurrentState() == OnyxFrameStates.DONE)
